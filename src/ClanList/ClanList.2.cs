@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Collections;
-using Normevex;
 using UnityEngine;
 using UnityEngine.UI;
 using Pathfinding.Serialization.JsonFx;

@@ -1,4 +1,3 @@
-using Normevex;
 using UnityEngine;
 using UnityEngine.UI;
 using Pathfinding.Serialization.JsonFx;

@@ -61,7 +61,7 @@ namespace Games
                 {
                     // Only a RESULT reply fills the lists; any other return type leaves the screen
                     // untouched and the loading overlay is not hidden here.
-                    if (ret == APIRetType.RESULT)
+                    if (ret == APIRetType.Success)
                     {
                         data.result = res as GamesList;
                         AfterData();

@@ -9,7 +9,6 @@ using System;
 using Pathfinding.Serialization.JsonFx;
 
 using Popup;
-using Confirm;
 using Pagination;
 
 namespace Listing
@@ -67,7 +66,7 @@ namespace Listing
 					{"limit", Data.perPage*Data.maxPages}
 				}, delegate(GeneralResult res, APIRetType ret)
 				{
-					if(ret == APIRetType.Successful)
+					if(ret == APIRetType.Success)
 					{
 						data.list = ((ListingData) res).result;
 						AfterData();
@@ -113,7 +112,7 @@ namespace Listing
 					{"province", data.curProvince}
 				}, delegate(GeneralResult res, APIRetType ret)
 				{
-					if(ret == APIRetType.Successful)
+					if(ret == APIRetType.Success)
 					{
 						data.provList.Add(data.curProvince, ((ProvinceListing) res).result);
 						Paginate();

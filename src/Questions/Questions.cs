@@ -24,7 +24,7 @@ namespace Questions {
 			else
 				APIManager.CallAPI<UserQuestions>("ap_get_user_questions", new Dictionary<string, object>(),
 					delegate (GeneralResult res, APIRetType ret) {
-						if (ret == APIRetType.SUCCESS) {
+						if (ret == APIRetType.Success) {
 							data.api = res as UserQuestions;
 							this.AfterData();
 						}

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
 using System.Collections;
-using JsonFx.Json;
 
 namespace SearchUser {
 	[System.Serializable]
@@ -106,7 +105,7 @@ namespace SearchUser {
 				_postData.Add("st",(int)searchType);
 				_postData.Add("sv",keyword.ToString());
 				APIManager.CallAPI<UsersList>(_callFunc, _postData, delegate(GeneralResult res, APIRetType ret) {
-					if(ret == APIRetType.data){
+					if(ret == APIRetType.Success){
 						data.keyword = keyword;
 						data.list = ((UsersList)res).users;
 						if(data.list.Length==0){NoResult(cont);}else{LoadList(cont);}

@@ -57,7 +57,7 @@ namespace Shop
                 // needs data.shop to build anything.
                 APIManager.CallAPI<ShopItem>("ap_get_shop_prices", new Dictionary<string,object>(), (res, ret) => 
                 {
-                    if (ret == APIRetType.SUCCESS)
+                    if (ret == APIRetType.Success)
                     {
                         data.shop = res as ShopItem;
 
@@ -471,7 +471,7 @@ namespace Shop
 
                     APIManager.CallAPI<GeneralResult>("ap_vas_action", new Dictionary<string, object>() { { "type", 1 }, { "code", code } }, (res, ret) => 
                     {
-                        if (ret == APIRetType.SUCCESS)
+                        if (ret == APIRetType.Success)
                         {
                             string type = Helpers.Lang("generic", data.activeTab == 1 ? "coin" : "life", false);
                             Helpers.ShowMessage(Helpers.Lang("shop", "msg_tapsell_success", false).Replace("{type}", type), "success");
@@ -524,7 +524,7 @@ namespace Shop
                 // leaves the inline loading shown.
                 APIManager.CallAPI<SimpleResult>("ap_set_shop_buy", request, (res, ret) => 
                 {
-                    if (ret == APIRetType.SUCCESS)
+                    if (ret == APIRetType.Success)
                         StoreInventory.BuyItem(code, (res as SimpleResult).result.ToString());
                 });
             }
@@ -532,7 +532,7 @@ namespace Shop
             {
                 APIManager.CallAPI<ShopItem>("ap_set_shop_buy", request, (res, ret) => 
                 {
-                    if (ret == APIRetType.SUCCESS)
+                    if (ret == APIRetType.Success)
                     {
                         data.shop = res as ShopItem;
                         string msg = Helpers.Lang("shop", "msg_magic_purchased", false);
@@ -589,7 +589,7 @@ namespace Shop
 
             APIManager.CallAPI<UserParamsData>("ap_set_bank_buy", request, (res, ret) =>
             {
-                if (ret == APIRetType.SUCCESS)
+                if (ret == APIRetType.Success)
                 {
                     UserParamsData up = res as UserParamsData;
                     Dictionary<string, int> w = new Dictionary<string, int>

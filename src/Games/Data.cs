@@ -1,0 +1,7 @@
+namespace Games
+{
+    public class Data
+    {
+        public GamesList result;
+    }
+}
