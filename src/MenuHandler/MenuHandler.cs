@@ -16,7 +16,7 @@ namespace MenuHandler
 		public Text text;
 		public RawImage icon;
 		public Button button;
-		public Texture[] typeIcons;
+		public Texture[] typeIcons = new Texture[4];
 	}
 
 	public class InlineNotification : MonoBehaviour
@@ -191,6 +191,8 @@ namespace MenuHandler
 		{
 			DontDestroyOnLoad (gameObject);
 			Helpers.menuHandler = this;
+			// The first scene holds the data manager; its Start reads the stored account before the first reply.
+			DataManager.Instance.enabled = true;
 			// Templates and the menu stay hidden until used; the menu shows once the init data is in.
 			foreach (GameObject go in new GameObject[] { dom.topMenu, dom.wealthBar.gameObject, dom.inlineNote.gameObject, dom.notePref,
 				dom.notesPop, dom.switchPop, dom.contactPop, dom.contactSubjectPop, dom.aboutPop, dom.missionPop }) {
@@ -654,6 +656,7 @@ namespace MenuHandler
 		{
 			if (!data.contactSubPopReady) {
 				GameObject item = dom.contactSubjectPop.transform.Find ("Item").gameObject;
+				item.GetComponent<Toggle> ().group = dom.contactSubjectPop.GetComponent<ToggleGroup> ();
 				for (int i = 1; i <= 3; i++) {
 					GameObject subj = Instantiate (item, dom.contactSubjectPop.transform, false);
 					subj.name = i.ToString ();

@@ -111,11 +111,11 @@ namespace Player
 			Scene top = Engine.Scenes.Last ();
 			GameObject root = top.GetRootGameObjects ()[0];
 			MonoBehaviour script = Components (root).OfType<MonoBehaviour> ().OrderBy (c => c.GetType ().Name == top.name ? 0 : 1).First ();
-			MethodInfo m = script.GetType ().GetMethods ().FirstOrDefault (x => x.Name == name && x.GetParameters ().Length == (arg == null ? 0 : 1));
+			int n = arg == null ? 0 : 1;
+			MethodInfo m = script.GetType ().GetMethods ().FirstOrDefault (x => x.Name == name && x.GetParameters ().Length >= n && x.GetParameters ().Count (p => !p.IsOptional) <= n);
 			if (m == null)
 				throw new Exception (script.GetType () + " has no public method " + name + (arg == null ? "()" : "(arg)"));
-			object[] a = arg == null ? new object[0] : new object[] { Convert (arg, m.GetParameters ()[0].ParameterType) };
-			m.Invoke (script, a);
+			m.Invoke (script, m.GetParameters ().Select (p => p.Position < n ? Convert (arg, p.ParameterType) : p.DefaultValue).ToArray ());
 		}
 
 		static object Convert (string s, Type t)
@@ -163,9 +163,9 @@ namespace Player
 			if (toggle != null)
 				parts.Add (toggle.isOn ? "[x]" : "[ ]");
 			if (input != null)
-				parts.Add ("[input] \"" + input.text + "\"");
+				parts.Add ("[input] \"" + input.text.Replace ("\n", "\\n") + "\"");
 			else if (text != null && !string.IsNullOrEmpty (text.text))
-				parts.Add ("\"" + text.text + "\"");
+				parts.Add ("\"" + text.text.Replace ("\n", "\\n") + "\"");
 			if (parts.Count > 0)
 				w.WriteLine (path + "  " + string.Join (" ", parts));
 			foreach (var c in Children (go))

@@ -32,20 +32,14 @@ namespace UnityEngine
 		internal Material() { }
 		public Material(Material source) { name = source.name; floats = new Dictionary<string, float>(source.floats); }
 		public void SetFloat(string name, float value) { floats[name] = value; }
-		public float GetFloat(string name) { return floats.TryGetValue(name, out float f) ? f : 0; }
 	}
 
 	public class AudioClip : Object { }
-	public class Font : Object { }
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool mute, loop;
-		public float volume = 1;
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
 	}
 
 	/// <summary>No clips: a played state ends at once and sends its animation events (AnimEvents).</summary>
@@ -53,13 +47,11 @@ namespace UnityEngine
 	{
 		[NonSerialized] Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		public void Play(string stateName) { AnimEvents.Played(this, stateName); }
-		public void SetTrigger(string name) { AnimEvents.Played(this, name); }
 		public void SetBool(string name, bool value)
 		{
 			bools[name] = value;
 			if (value) AnimEvents.Played(this, name);
 		}
-		public bool GetBool(string name) { return bools.TryGetValue(name, out bool b) && b; }
 		public void Rebind() { bools.Clear(); }
 		internal override void EnabledSet() { if (on && go.activeInHierarchy) AnimEvents.Played(this, "enabled"); }
 	}
@@ -67,7 +59,6 @@ namespace UnityEngine
 	public class Canvas : Behaviour
 	{
 		public int sortingOrder;
-		public bool overrideSorting;
 	}
 
 	public class CanvasGroup : Behaviour

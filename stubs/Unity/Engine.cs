@@ -27,14 +27,10 @@ namespace UnityEngine
 
 		public static bool quitRequested;
 
-		/// <summary>The DontDestroyOnLoad scene if it holds objects, then the loaded scenes in load order.</summary>
+		/// <summary>The scenes that hold objects: DontDestroyOnLoad first, then the loaded scenes in load order.</summary>
 		public static IEnumerable<Scene> Scenes
 		{
-			get
-			{
-				if (objects.Any(g => g.transform.parentT == null && g.sceneData == keep && !g.destroyed)) yield return new Scene(keep);
-				foreach (SceneData s in scenes.ToList()) yield return new Scene(s);
-			}
+			get { return new[] { keep }.Concat(scenes).Select(s => new Scene(s)).Where(s => s.GetRootGameObjects().Length > 0).ToList(); }
 		}
 
 		public static void Reset(string persistentDataPath)
@@ -97,9 +93,12 @@ namespace UnityEngine
 			foreach (Action a in animEvents.ToList()) { animEvents.Remove(a); Guard(a); }
 			foreach (Coroutine c in coroutines.ToList())
 				if (!c.done && c.endOfFrame) { c.endOfFrame = false; c.Step(); }
-			foreach (Object o in dying.ToList()) DestroyNow(o);
-			dying.Clear();
-			foreach (SceneData s in scenes.Where(s => !objects.Any(g => g.sceneData == s && g.transform.parentT == null)).ToList()) Unload(s);
+			for (int i = 0; i < 10 && dying.Count > 0; i++)
+			{
+				List<Object> now = dying.ToList();
+				dying.Clear();
+				foreach (Object o in now) DestroyNow(o);
+			}
 			coroutines.RemoveAll(c => c.done);
 			keys.Clear(); mouse = false;
 		}
@@ -288,8 +287,6 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) { return Engine.keys.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return Engine.keys.Contains(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && Engine.mouse; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && Engine.mouse; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && Engine.mouse; }
 	}
 
 	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32 }
@@ -319,17 +316,11 @@ namespace UnityEngine.SceneManagement
 		internal Engine.SceneData data;
 		internal Scene(Engine.SceneData d) { data = d; }
 		public string name { get { return data?.name; } }
-		public bool isLoaded { get { return data != null && data.loaded; } }
-		public bool IsValid() { return data != null; }
 		public GameObject[] GetRootGameObjects()
 		{
 			Engine.SceneData d = data;
 			return Engine.objects.Where(g => g.transform.parentT == null && g.sceneData == d && !g.destroyed).ToArray();
 		}
-		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
-		public override bool Equals(object o) { return o is Scene s && s.data == data; }
-		public override int GetHashCode() { return data == null ? 0 : data.GetHashCode(); }
 	}
 
 	public static class SceneManager
@@ -337,6 +328,5 @@ namespace UnityEngine.SceneManagement
 		/// <summary>The scene is built at the start of the next frame, as in Unity.</summary>
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Engine.Load(sceneName, mode); }
-		public static Scene GetActiveScene() { return new Scene(Engine.active); }
 	}
 }

@@ -27,8 +27,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) { return !Dead(o); }
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj); }
-		public static void Destroy(Object obj, float t) { Engine.Destroy(obj); }
-		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { Engine.KeepOnLoad(target); }
 
 		public static Object Instantiate(Object original) { return Placeholders.Copy(original, null); }
@@ -50,9 +48,7 @@ namespace UnityEngine
 		[NonSerialized] internal Engine.SceneData sceneData;
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false) { foreach (Type t in components) AddComponent(t); }
 		internal GameObject(string name, bool asAsset)
 		{
 			this.name = name;
@@ -125,7 +121,12 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			object c = Below(includeInactive || open).OfType<T>().FirstOrDefault();
-			return (T)(c ?? OwnOrOpen(typeof(T)));
+			if (c != null || !open || typeof(T).IsAbstract || !typeof(Component).IsAssignableFrom(typeof(T))) return (T)c;
+			// An open placeholder gets the missing component, on a new child if it holds other components.
+			if (comps.Count == 1) return (T)(object)AddComponent(typeof(T));
+			GameObject k = new GameObject(typeof(T).Name, asset) { open = true };
+			Transform.Move(transform, k.transform, transform.kids.Count);
+			return (T)(object)k.AddComponent(typeof(T));
 		}
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return Below(includeInactive).OfType<T>().ToArray(); }

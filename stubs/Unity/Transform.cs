@@ -12,8 +12,7 @@ namespace UnityEngine
 		[NonSerialized] internal List<Transform> kids = new List<Transform>();
 		[NonSerialized] internal bool lazyHolder;
 		public Vector3 localPosition;
-		public Vector3 localScale = Vector3.one;
-		public Quaternion localRotation = Quaternion.identity;
+		public Vector3 localScale = new Vector3(1, 1, 1);
 
 		public Transform parent
 		{
@@ -56,7 +55,6 @@ namespace UnityEngine
 			get { return parentT == null ? localPosition : parentT.position + localPosition; }
 			set { localPosition = parentT == null ? value : value - parentT.position; }
 		}
-		public Transform root { get { return go.Root().transform; } }
 		public int childCount { get { return kids.Count; } }
 		public Transform GetChild(int index)
 		{
@@ -94,7 +92,6 @@ namespace UnityEngine
 			return null;
 		}
 		public IEnumerator GetEnumerator() { return kids.ToList().GetEnumerator(); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
 		public int GetSiblingIndex() { return parentT == null ? 0 : parentT.kids.IndexOf(this); }
 		public void SetSiblingIndex(int index) { if (parentT != null) Move(parentT, this, Math.Max(0, index)); }

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
 	{
 		public Color color = Color.white;
 		public Material material;
-		public bool raycastTarget = true;
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		public virtual void SetNativeSize() { }
 	}
@@ -24,7 +23,6 @@ namespace UnityEngine.UI
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public int fontSize = 14;
 		public TextAnchor alignment;
-		public Font font;
 		public TextGenerationSettings GetGenerationSettings(Vector2 extents) { return new TextGenerationSettings { generationExtents = extents, fontSize = fontSize }; }
 	}
 
@@ -79,7 +77,6 @@ namespace UnityEngine.UI
 		public bool allowSwitchOff;
 		IEnumerable<Toggle> Members() { return Engine.objects.Where(g => !g.destroyed).SelectMany(g => g.comps.OfType<Toggle>()).Where(t => t.group == this && t.isActiveAndEnabled); }
 		public IEnumerable<Toggle> ActiveToggles() { return Members().Where(t => t.isOn); }
-		public bool AnyTogglesOn() { return ActiveToggles().Any(); }
 	}
 
 	public class InputField : Selectable
@@ -88,21 +85,17 @@ namespace UnityEngine.UI
 		public class SubmitEvent : UnityEvent<string> { }
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		public SubmitEvent onEndEdit = new SubmitEvent();
-		[SerializeField] public Text textComponent;
 		public Graphic placeholder;
-		public int characterLimit;
 		[SerializeField] string m_Text = "";
-		/// <summary>Setting a changed text shows it in textComponent and fires onValueChanged.</summary>
+		/// <summary>Setting a changed text fires onValueChanged.</summary>
 		public string text
 		{
 			get { return m_Text; }
 			set
 			{
 				value = value ?? "";
-				if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
 				if (m_Text == value) return;
 				m_Text = value;
-				if (textComponent != null) textComponent.text = value;
 				onValueChanged.Invoke(value);
 			}
 		}
@@ -111,16 +104,14 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour
 	{
 		[SerializeField] public RectTransform content;
-		public bool horizontal = true, vertical = true;
+		public bool vertical = true;
 		public Vector2 normalizedPosition;
-		public float horizontalNormalizedPosition { get { return normalizedPosition.x; } set { normalizedPosition.x = value; } }
 		public float verticalNormalizedPosition { get { return normalizedPosition.y; } set { normalizedPosition.y = value; } }
 	}
 
 	public abstract class LayoutGroup : UIBehaviour
 	{
 		public RectOffset padding = new RectOffset();
-		public TextAnchor childAlignment;
 	}
 	public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
 	{
@@ -131,7 +122,7 @@ namespace UnityEngine.UI
 
 	public class LayoutElement : UIBehaviour
 	{
-		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1, flexibleHeight = -1;
+		public float minWidth = -1, minHeight = -1, preferredWidth = -1, preferredHeight = -1, flexibleWidth = -1;
 		public bool ignoreLayout;
 	}
 

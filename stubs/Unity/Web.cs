@@ -15,13 +15,13 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
-	public class WWW : IDisposable
+	public class WWW
 	{
 		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 		internal static List<WWW> pending = new List<WWW>();
 		readonly Task<(byte[] body, string error)> task;
 
-		public string url { get; private set; }
+		readonly string url;
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
@@ -64,6 +64,5 @@ namespace UnityEngine
 				return t;
 			}
 		}
-		public void Dispose() { }
 	}
 }
