@@ -60,7 +60,7 @@ namespace Badges
 
     void SetDom()
     {
-      dom.title.text = Helpers.Persian(Helpers.Lang("badges", "title", false).Replace("{name}", "<color=#ffd100>" + data.username + "</color>"));
+      dom.title.text = Helpers.Lang("badges", "title", true).Replace("{name}", "<color=#ffd100>" + Helpers.Persian(data.username) + "</color>");
       dom.num.text = data.count.ToString();
       int wrapWidth = Helpers.WrapSize(dom.desc.rectTransform.rect.width, dom.desc.fontSize);
       dom.desc.text = Helpers.PersianWrap(Helpers.Lang("badges", "msg_desc", false), wrapWidth);

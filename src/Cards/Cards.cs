@@ -16,7 +16,7 @@ namespace Cards
     [HideInInspector] public RectTransform selectedCard;
 
     [Header("Chosen Cards")]
-    public GameObject[] chosenCards;
+    public GameObject[] chosenCards = new GameObject[3];
 
     [Header("All Cards")]
     public Transform selected;

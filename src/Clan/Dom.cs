@@ -39,7 +39,7 @@ namespace Clan {
         /// <summary>
         /// Text fields for the member list. Their number is set in the inspector.
         /// </summary>
-        public Text[] members;
+        public Text[] members = new Text[4];
         [Header("Game")]
         public GameObject game;
         public GameObject noGame;

@@ -13,9 +13,9 @@ namespace ClanMembers {
 
 		[Header("List")]
 		public GameObject header = null;
-		public Text[] headers = null;
+		public Text[] headers = new Text[4];
 		public GameObject adminHeader = null;
-		public Text[] adminHeaders = null;
+		public Text[] adminHeaders = new Text[4];
 		public Image inWarCountBg = null;
 		public Outline inWarCountBr = null;
 		public Text inWarCountText = null;
@@ -290,8 +290,8 @@ namespace ClanMembers {
 						}
 						i++;
 					}
-					Helpers.InlineLoading(false);
 				}
+				Helpers.InlineLoading(false);
 			});
 		}
 
@@ -313,8 +313,8 @@ namespace ClanMembers {
 					}
 					// The in-war counter depends on war_in, so recount after each change.
 					InWarsCount();
-					Helpers.InlineLoading(false);
 				}
+				Helpers.InlineLoading(false);
 			});
 		}
 

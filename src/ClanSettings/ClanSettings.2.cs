@@ -75,7 +75,7 @@ namespace ClanSettings
                 dom.nameDescText.text = Helpers.Lang("clan","msg_change_title_desc").Replace("{price}",data.clan.clan_chng_title_cost.ToString());
                 dom.about.text = data.clan.clan_description;
                 dom.members.SetActive(true);
-                data.memberLang = Helpers.Lang("clan","member");
+                data.memberLang = Helpers.Lang("clan","member",false);
                 dom.membersText.text = Helpers.Persian(data.maxUsers+" "+data.memberLang);
                 dom.membersLabel.text = Helpers.Lang("clan","max_members",true);
                 dom.membersDesc.text = Helpers.Lang("clan","msg_members_count_desc").Replace("{price}",data.clan.clan_chng_member_cost_pp.ToString());
@@ -138,12 +138,12 @@ namespace ClanSettings
                 // not count toward the minimum length.
                 if (name == string.Empty)
                 {
-                    Helpers.ShowMessage(Helpers.Lang("clan","msg_enter_name"),"error");
+                    Helpers.ShowMessage(Helpers.Lang("clan","msg_enter_name",false),"error");
                     return false;
                 }
                 else if (name.Length < data.nameMin)
                 {
-                    Helpers.ShowMessage(Helpers.Lang("clan","msg_short_name").Replace("{len}",data.nameMin.ToString()),"error");
+                    Helpers.ShowMessage(Helpers.Lang("clan","msg_short_name",false).Replace("{len}",data.nameMin.ToString()),"error");
                     return false;
                 }
                 if (data.edit)
@@ -165,7 +165,7 @@ namespace ClanSettings
                     if (price > 0)
                     {
                         Popup.Params confParams = new Popup.Params();
-                        confParams.contentText = Helpers.Lang("clan","msg_confirm_edit").Replace("{price}",price.ToString());
+                        confParams.contentText = Helpers.Lang("clan","msg_confirm_edit",false).Replace("{price}",price.ToString());
                         confParams.type = "confirm";
                         confParams.onConfirm = delegate (GameObject popCont)
                         {

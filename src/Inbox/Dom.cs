@@ -9,7 +9,7 @@ namespace Inbox {
 		/* Table. */
 
 		// Tab buttons.
-		public GameObject[] tabObjs;
+		public GameObject[] tabObjs = new GameObject[4];
 
 		// Tab sprites.
 		public Sprite activeTabSprite;
@@ -19,7 +19,7 @@ namespace Inbox {
 		public RectTransform wrapper;
 
 		// Table headers.
-		public Text[] tableHeaders;
+		public Text[] tableHeaders = new Text[3];
 
 		// Table holder.
 		public Transform tableHolder;

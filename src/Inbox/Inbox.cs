@@ -94,6 +94,7 @@ namespace Inbox
 			// Each call with enough messages makes a new pagination object; any earlier one is not
 			// destroyed first.
 			if (data.main.section_count > rowCount) {
+				Destroy (dom.pagin);
 				dom.pagin = Instantiate (dom.pagePrefab, dom.pagCont, false);
 				Pagination.Pagination pagCom = dom.pagin.GetComponent<Pagination.Pagination> ();
 				pagCom.itemsCount = data.main.section_count;
@@ -131,7 +132,7 @@ namespace Inbox
 				GameObject countObj = tabObj.transform.GetChild (0).gameObject;
 				// Tab objects must be named "Tab <section id>"; any other name makes Convert
 				// throw.
-				int tabId = Convert.ToInt32 (tabObj.name.Replace ("Tab ", string.Empty));
+				int tabId = Convert.ToInt32 (System.Text.RegularExpressions.Regex.Match (tabObj.name, "\\d+").Value);
 				// Throws if the server leaves a section out of unread_messages.
 				int unreadCount = data.main.unread_messages [tabId.ToString ()];
 
@@ -241,6 +242,7 @@ namespace Inbox
 		private GameObject MsgRowDom (GameObject rowGroup, Message msg = null)
 		{
 			GameObject row = Instantiate (dom.rowPrefab, rowGroup.transform, false);
+			for (int t = 0; t < 3; t++) row.transform.GetChild (t).GetComponent<Text> ();
 			Text[] texts = row.GetComponentsInChildren<Text> ();
 
 			if (msg == null) {

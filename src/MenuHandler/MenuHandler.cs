@@ -224,7 +224,6 @@ namespace MenuHandler
 			});
 			Wire (dom.noteCount.transform.parent.parent, ShowNotes);
 			Wire (dom.missCount.transform.parent.parent, ShowMission);
-			Wire (dom.missionSkip.transform, SkipMission);
 
 			// Side items, by the name of their object in the panel
 			Dictionary<string, UnityAction> items = new Dictionary<string, UnityAction> {
@@ -565,6 +564,8 @@ namespace MenuHandler
 				confirmLabel = string.Empty,
 				onInit = delegate (GameObject cont) {
 					missionCont = cont;
+					// The popup shows a copy, which has none of the template's listeners.
+					cont.transform.Find (dom.missionSkip.name).GetComponent<Button> ().onClick.AddListener (SkipMission);
 				}
 			});
 		}

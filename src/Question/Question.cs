@@ -335,7 +335,9 @@ namespace Question {
 
 		void AnswerStats () {
 			foreach (var item in dom.answButtons) {
-				if (item.Value.transform.Find(dom.answerStatPref.name) != null) continue;
+				bool shown = false;
+				foreach (Transform k in item.Value.transform) shown |= k.name == dom.answerStatPref.name;
+				if (shown) continue;
 				int freq = 0;
 				data.question.question_ans_freq.TryGetValue(item.Key.ToString(), out freq);
 				GameObject stat = Instantiate(dom.answerStatPref, item.Value.transform, false);

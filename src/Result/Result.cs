@@ -89,7 +89,7 @@ public class Result : GameScene {
 		if(data.game.guest.id <= 0) {
 			itms.Add(new WizardItem() {
 				id = "rs_no_op",
-				text = Helpers.Lang("result", "msg_wiz_no_opponent"),
+				text = Helpers.Lang("result", "msg_wiz_no_opponent", false),
 				target = dom.awayAvatar.transform.parent.gameObject
 			});
 		} else {
@@ -99,13 +99,13 @@ public class Result : GameScene {
 			if(data.myTurn && (!flags.ContainsKey("owt") || Convert.ToInt32(flags["owt"]) != 1)) {
 			itms.Add(new WizardItem() {
 					id = "rs_my_turn",
-					text = Helpers.Lang("result", "msg_wiz_my_turn"),
+					text = Helpers.Lang("result", "msg_wiz_my_turn", false),
 					target = dom.turnBtn.gameObject
 				});
 			} else if(!data.myTurn && (!flags.ContainsKey("opt") || Convert.ToInt32(flags["opt"]) != 1)) {
 				itms.Add(new WizardItem() {
 					id = "rs_op_turn",
-					text = Helpers.Lang("result", "msg_wiz_op_turn"),
+					text = Helpers.Lang("result", "msg_wiz_op_turn", false),
 					target = dom.turnBtn.gameObject
 				});
 			}
@@ -249,7 +249,7 @@ public class Result : GameScene {
 						rData.round_category.cat_title = rData.round_questions[0].question_cat.cat_title;
 					}
 					Destroy(roundObj.transform.Find("Cat Alt").gameObject);
-					string catTtl = rData.round_type == 1 ? Helpers.Lang("question", "true_false") : rData.round_category.cat_title;
+					string catTtl = rData.round_type == 1 ? Helpers.Lang("question", "true_false", false) : rData.round_category.cat_title;
 					GameObject catObj = roundObj.transform.Find("Cat").gameObject;
 					Text catTxt = catObj.GetComponentInChildren<Text>();
 					// The wrap width is measured once, on the first titled round, and reused for
@@ -410,7 +410,7 @@ public class Result : GameScene {
 				dom.bottomDescTxt.alignment = TextAnchor.MiddleRight;
 				dom.bottomDescTxt.fontSize = 40;
 				int wrapSize = Helpers.WrapSize(dom.bottomDescTxt.rectTransform.rect.width, dom.bottomDescTxt.fontSize);
-				dom.bottomDescTxt.text = Helpers.PersianWrap(Helpers.Lang("clan", "msg_war_bottom_desc"), wrapSize);
+				dom.bottomDescTxt.text = Helpers.PersianWrap(Helpers.Lang("clan", "msg_war_bottom_desc", false), wrapSize);
 				dom.bottomDesc.SetActive(true);
 			}
 		}
@@ -431,7 +431,7 @@ public class Result : GameScene {
 		if(data.game.dbl_exp == 2) {
 			WindowManager.Popup(new Popup.Params() {
 				type = "confirm",
-				contentText = Helpers.Lang("result", "msg_double_xp_confirm"),
+				contentText = Helpers.Lang("result", "msg_double_xp_confirm", false),
 				onConfirm = (GameObject popCnt) => {
 					SubmitDoubleXP (false);
 					return true;
@@ -444,7 +444,7 @@ public class Result : GameScene {
 			if(submit) {
 				// An award of 0 or less means the video was skipped, so nothing is sent.
 				if(award <= 0) { // Skipped video
-					Helpers.ShowMessage(Helpers.Lang("result", "msg_skipped_video"), "error");
+					Helpers.ShowMessage(Helpers.Lang("result", "msg_skipped_video", false), "error");
 					return;
 				}
 				// The inline loader is cleared in the callback on both success and failure.
@@ -480,7 +480,7 @@ public class Result : GameScene {
 		}
 		WindowManager.Popup(new Popup.Params() {
 			type = "error",
-			contentText = Helpers.Lang("result", "msg_turn_timeout"),
+			contentText = Helpers.Lang("result", "msg_turn_timeout", false),
 			onClose = () => {
 				Helpers.ShowLoading(() => {
 					WindowManager.LoadWindow("Home", null);
@@ -534,7 +534,7 @@ public class Result : GameScene {
 	public void Surrender () {
 		Helpers.ClickSound();
 		Popup.Params p = new Popup.Params();
-		p.contentText = Helpers.Lang("result", "msg_confirm_surrender");
+		p.contentText = Helpers.Lang("result", "msg_confirm_surrender", false);
 		p.type = "confirm";
 		p.onConfirm = (GameObject cont) => {
 			Helpers.ShowLoading(() => {
@@ -564,7 +564,7 @@ public class Result : GameScene {
 	}
 	public void Share () {
 		Helpers.ClickSound();
-		Helpers.ShareScreenShot(Helpers.Lang("result", "msg_share_text"), null);
+		Helpers.ShareScreenShot(Helpers.Lang("result", "msg_share_text", false), null);
 	}
 	public void Stats () {
 		Helpers.ClickSound();
@@ -584,7 +584,7 @@ public class Result : GameScene {
 		string ttipKey = string.Empty;
 		switch(key) {
 			case "best":
-				ttipKey = Helpers.Lang("tooltip", "best_cat");
+				ttipKey = Helpers.Lang("tooltip", "best_cat", false);
 			break;
 		}
 		// Keys other than "best" show no tooltip.

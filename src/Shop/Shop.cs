@@ -81,16 +81,16 @@ namespace Shop
 
         void InitSoomla()
         {
-            // Handlers are hooked up only on the first initialization; once Soomla is initialized
-            // they stay subscribed for later shop openings, and the popup opens directly.
+            // Purchases go to this opening's shop; the store handlers are hooked up only on the
+            // first initialization, and later openings open the popup directly.
+            StoreEvents.OnMarketPurchase = ItemBought;
+            StoreEvents.OnMarketPurchaseCancelled = PurchaseFailed;
             if (!SoomlaStore.Initialized)
             {
                 StoreEvents.OnSoomlaStoreInitialized += () => { OpenPopup(); };
                 // The popup still opens without billing so coin, diamond and video items stay
                 // usable; only real-money purchases depend on the store.
                 StoreEvents.OnBillingNotSupported += () => { OpenPopup(); };
-                StoreEvents.OnMarketPurchase += ItemBought;
-                StoreEvents.OnMarketPurchaseCancelled += PurchaseFailed;
 
                 SoomlaStore.Initialize(new StoreAssets());
             }

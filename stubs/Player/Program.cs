@@ -80,11 +80,13 @@ namespace Player
 				break;
 			case "type":
 				InputField f = Get<InputField> (pa[0]);
+				EventSystem.current.SetSelectedGameObject (f.gameObject);
 				f.text = pa.Length > 1 ? pa[1] : "";
 				f.onEndEdit.Invoke (f.text);
 				break;
 			case "toggle":
 				Toggle t = Get<Toggle> (rest);
+				EventSystem.current.SetSelectedGameObject (t.gameObject);
 				t.isOn = !t.isOn;
 				break;
 			case "call":

@@ -26,6 +26,8 @@ namespace UnityEngine
 		internal static bool mouse, nextMouse;
 
 		public static bool quitRequested;
+		/// <summary>Host hook: gets each scene's root when it is built, before Start, to lay out what the scene file holds.</summary>
+		public static Action<GameObject> SceneBuilt;
 
 		/// <summary>The scenes that hold objects: DontDestroyOnLoad first, then the loaded scenes in load order.</summary>
 		public static IEnumerable<Scene> Scenes
@@ -74,6 +76,8 @@ namespace UnityEngine
 			Time.time += Time.deltaTime;
 			keys = nextKeys; nextKeys = new HashSet<KeyCode>();
 			mouse = nextMouse; nextMouse = false;
+			// Destroys from between frames (a Player command, Unity's input of the last frame) end before the loads, as in Unity.
+			foreach (Object o in dying.ToList()) { dying.Remove(o); DestroyNow(o); }
 			foreach (var l in loads.ToList()) { loads.Remove(l); Guard(() => Build(l.name, l.mode)); }
 			for (int pass = 0; pass < 10; pass++)
 			{
@@ -217,6 +221,7 @@ namespace UnityEngine
 			GameObject root = new GameObject(name) { open = true, sceneData = sd };
 			if (t == null) Debug.LogError("Scene '" + name + "': no script named " + name);
 			else root.AddComponent(t);
+			SceneBuilt?.Invoke(root);
 		}
 	}
 
