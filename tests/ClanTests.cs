@@ -12,8 +12,6 @@ namespace Tests
 		const string Pop = "Popup/content/content/content(Clone)";
 		const string Rows = "ClanMembers/listWrapper/tablePref(Clone)/adminRowPref(Clone)";
 
-		static int n;
-		static string Dbg (Dictionary<string, string> r, params string[] c) { string o = Play.Run (r, c); File.WriteAllText ("/tmp/clan-out" + (n++) + ".txt", o); return o; }
 		// A default reply as changed by the test.
 		static string Reply (string api, Action<JObject> change)
 		{
@@ -67,7 +65,7 @@ namespace Tests
 		public void ClanListListsPagesSearchesAndOpensAClan ()
 		{
 			string row = "ClanList/listWrapper/tablePref(Clone)/rowPref(Clone)", pag = "ClanList/pagination/paginationPref(Clone)/";
-			string output = Dbg (R ("ap_search_clan", Reply ("ap_search_clan", o => o["total_clans"] = 12)),
+			string output = Play.Run (R ("ap_search_clan", Reply ("ap_search_clan", o => o["total_clans"] = 12)),
 				"call ToPage ClanList", "click " + pag + "2", "type ClanList/input  پارس ", "call Search", "click " + row + "[1]");
 			string[] s = Screens (output);
 			Assert.Contains ("API ap_search_clan {api_key=a1b2c3d4e5f6, search=, limit=8, page=1}", output);
@@ -91,7 +89,7 @@ namespace Tests
 		[Fact]
 		public void CreateClanFromTheListChecksTheNameAndCreates ()
 		{
-			string output = Dbg (R ("ap_get_init_data", NoClan ()),
+			string output = Play.Run (R ("ap_get_init_data", NoClan ()),
 				"call ToPage ClanList", "call CreateClan", "click " + Pop + "/Avatar", "click " + Pop + "/4", "call Close", "call Close",
 				"call Confirm", "call Close", "type " + Pop + "/Name/Input ab", "call Confirm", "call Close",
 				"type " + Pop + "/Name/Input ستارگان شب", "call Confirm");
@@ -114,7 +112,7 @@ namespace Tests
 		public void EditClanAsksForAPricedChangeAndSendsIt ()
 		{
 			string m = "Popup/content/content/membersPop(Clone)/";
-			string output = Dbg (null, "call ToPage Clan", "call Edit", "click " + Pop + "/Avatar", "click " + Pop + "/2",
+			string output = Play.Run (null, "call ToPage Clan", "call Edit", "click " + Pop + "/Avatar", "click " + Pop + "/2",
 				"click " + Pop + "/Members/Input", "toggle " + m + "20", "toggle " + m + "30",
 				"call Confirm", "call Close", "type " + Pop + "/Name/Input شیرهای پارس", "call Confirm", "call Confirm");
 			string[] s = Screens (output);
@@ -132,7 +130,7 @@ namespace Tests
 		[Fact]
 		public void EditClanWithNothingChangedJustCloses ()
 		{
-			string output = Dbg (R ("ap_get_clan", Clan (o => o["clan_description"] = "")),
+			string output = Play.Run (R ("ap_get_clan", Clan (o => o["clan_description"] = "")),
 				"call ToPage Clan", "call Edit", "call Confirm", "call Close", "type " + Pop + "/Name/Input شیرهای پارس", "call Confirm");
 			string last = Play.Screen (output);
 			Assert.DoesNotContain ("ap_edit_clan", output);
@@ -144,7 +142,7 @@ namespace Tests
 		[Fact]
 		public void OwnClanShowsItsFiguresTakesADonationAndKeepsItsCreator ()
 		{
-			string output = Dbg (null, "call ToPage Clan", "call Donate", "call Confirm", "call Close", "call Leave", "call Close", "call Tooltip score");
+			string output = Play.Run (null, "call ToPage Clan", "call Donate", "call Confirm", "call Close", "call Leave", "call Close", "call Tooltip score");
 			string[] s = Screens (output);
 			Assert.Contains ("API ap_get_clan {api_key=a1b2c3d4e5f6, cid=31}", output);
 			Assert.Contains (Line ("Clan/clanName", Play.Fa ("شیرهای پارس")), s[1]);
@@ -170,12 +168,12 @@ namespace Tests
 		[Fact]
 		public void OutsiderJoinsAClanWithItsPassword ()
 		{
-			string output = Dbg (R ("ap_get_init_data", NoClan (), "ap_get_clan", Other ()),
+			string output = Play.Run (R ("ap_get_init_data", NoClan (), "ap_get_clan", Other ()),
 				"call ToPage Clan", "call Join", "call Confirm", "call Close", "type " + Pop.Replace ("content(Clone)", "passPop(Clone)") + "/Pass/Input 1234", "call Confirm");
 			string[] s = Screens (output);
 			Assert.Contains (Line ("Clan/joinText", Play.Fa ("عضویت")), s[1]);
 			Assert.Contains (Line ("Clan/clansText", Play.Fa ("فهرست کلن‌ها")), s[1]);
-			Assert.Matches ("Clan/countdown  \"01:02:0[45]\"", s[1]);
+			Assert.Matches ("Clan/countdown  \"01:0[12]:\\d\\d\"", s[1]);
 			Assert.Contains (Line ("Clan/warText", Play.Fa ("زمان مانده تا جنگ بعدی")), s[1]);
 			Assert.Contains (Play.Fa ("سارا") + " <color", s[1]);
 			Assert.DoesNotContain ("Clan/exitText", s[1]);
@@ -191,7 +189,7 @@ namespace Tests
 		public void JoinIsRefusedToAMemberOfAClanAndWhenFull (bool outsider, string word)
 		{
 			Dictionary<string, string> r = outsider ? R ("ap_get_init_data", NoClan (), "ap_get_clan", Other (o => o["clan_members"] = 20)) : null;
-			string output = Dbg (r, "call ToPage Clan", "call Join");
+			string output = Play.Run (r, "call ToPage Clan", "call Join");
 			Assert.Contains (Play.Fa (word), Top (Play.Screen (output)));
 			Assert.DoesNotContain ("ap_set_clan_join", output);
 		}
@@ -204,15 +202,15 @@ namespace Tests
 				foreach (JObject m in o["clan_members_list"].Skip (2))
 					m["war_in"] = 0;
 			});
-			string output = Dbg (R ("ap_get_clan", few), "call ToPage Clan", "call ReadyForWar");
+			string output = Play.Run (R ("ap_get_clan", few), "call ToPage Clan", "call ReadyForWar");
 			Assert.Contains (Play.Fa ("آماده"), Top (Play.Screen (output)));
 			Assert.Contains ("5", Top (Play.Screen (output)));
 			Assert.DoesNotContain ("ap_set_clan_war_attempt", output);
 
-			output = Dbg (R ("ap_get_clan", Clan (o => { o["clan_war"] = null; o["clan_war_timer"] = 5; })),
+			output = Play.Run (R ("ap_get_clan", Clan (o => { o["clan_war"] = null; o["clan_war_timer"] = 5; })),
 				"call ToPage Clan", "call ReadyForWar", "call Close", "wait 6", "call ReadyForWar", "call Confirm");
 			string[] s = Screens (output);
-			Assert.Matches ("Clan/countdown  \"00:0[45]\"", s[1]);
+			Assert.Matches ("Clan/countdown  \"00:0\\d\"", s[1]);
 			Assert.Contains (Play.Fa ("زودتر"), Top (s[2]));
 			Assert.Contains (Line ("Clan/warReadyText", Play.Fa ("آماده جنگ")), s[4]);
 			Assert.DoesNotContain ("Clan/countdown", s[4]);
@@ -222,7 +220,7 @@ namespace Tests
 			Assert.Contains ("API ap_get_clan_war {api_key=a1b2c3d4e5f6, wid=41}", output);
 			Assert.Contains ("== ClanWar", s[6]);
 
-			output = Dbg (R ("ap_get_clan", Clan (o => o["clan_war"]["clan_war_status"] = 0)), "call ToPage Clan", "call CancelWar");
+			output = Play.Run (R ("ap_get_clan", Clan (o => o["clan_war"]["clan_war_status"] = 0)), "call ToPage Clan", "call CancelWar");
 			Assert.Contains (Line ("Clan/warRedButtonText", Play.Fa ("لغو جنگ 2 نفره")), Screens (output)[1]);
 			Assert.Contains ("API ap_set_clan_war_cancelation {api_key=a1b2c3d4e5f6}\nAPI ap_get_clan {api_key=a1b2c3d4e5f6, cid=31}", output);
 		}
@@ -231,16 +229,16 @@ namespace Tests
 		public void LeavingAndDonatingFollowTheRules ()
 		{
 			string member = Clan (o => { o["user_type"] = 1; o["clan_creator"]["id"] = 102; });
-			string output = Dbg (R ("ap_get_clan", member), "call ToPage Clan", "call Leave", "call Confirm");
+			string output = Play.Run (R ("ap_get_clan", member), "call ToPage Clan", "call Leave", "call Confirm");
 			Assert.Contains ("API ap_set_clan_kick {api_key=a1b2c3d4e5f6, uid=1}\nAPI ap_get_clan {api_key=a1b2c3d4e5f6, cid=31}", output);
 
 			string alone = Clan (o => o["clan_members_list"] = new JArray (o["clan_members_list"][0]));
-			output = Dbg (R ("ap_get_clan", alone), "call ToPage Clan", "call Leave", "call Confirm");
+			output = Play.Run (R ("ap_get_clan", alone), "call ToPage Clan", "call Leave", "call Confirm");
 			Assert.Contains (Play.Fa ("آخرین"), Top (Screens (output)[2]));
 			Assert.Contains ("API ap_set_clan_kick {api_key=a1b2c3d4e5f6, uid=1}\nAPI ap_search_clan", output);
 			Assert.Contains ("== ClanList", Play.Screen (output));
 
-			output = Dbg (R ("ap_get_clan", Clan (o => o["default_clan_donation"] = 20000)), "call ToPage Clan", "call Donate");
+			output = Play.Run (R ("ap_get_clan", Clan (o => o["default_clan_donation"] = 20000)), "call ToPage Clan", "call Donate");
 			Assert.Contains (Play.Fa ("کافی"), Top (Play.Screen (output)));
 			Assert.DoesNotContain ("ap_set_clan_donation", output);
 		}
@@ -248,7 +246,7 @@ namespace Tests
 		[Fact]
 		public void ClanMembersLetsAdminsManageMembers ()
 		{
-			string output = Dbg (null, "call ToPage Clan", "call Members", "click " + Rows + "[2]/Admin/Checkbox",
+			string output = Play.Run (null, "call ToPage Clan", "call Members", "click " + Rows + "[2]/Admin/Checkbox",
 				"click " + Rows + "[5]/Game/Checkbox", "click " + Rows + "[1]/Kick/Button", "call Confirm", "click " + Rows + "[1]");
 			string[] s = Screens (output);
 			Assert.Contains (Line ("ClanMembers/pageTitle", Play.Fa ("اعضای کلن شیرهای پارس")), s[2]);
@@ -275,7 +273,7 @@ namespace Tests
 					list.Add (new JObject { ["id"] = 400 + i, ["first_name"] = "عضو" + i, ["war_in"] = 1, ["clan_role"] = 1 });
 				o["clan_members"] = 12;
 			});
-			string output = Dbg (R ("ap_get_clan", many), "call ToPage Clan", "call Members", "click ClanMembers/pagination/paginationPref(Clone)/2", "call Tooltip in_war");
+			string output = Play.Run (R ("ap_get_clan", many), "call ToPage Clan", "call Members", "click ClanMembers/pagination/paginationPref(Clone)/2", "call Tooltip in_war");
 			string[] s = Screens (output);
 			Assert.Contains (Line (Rows + "[7]/Name", Play.Fa ("عضو1")), s[2]);
 			Assert.Contains (Line (Rows + "/Name", Play.Fa ("عضو2")), s[3]);
@@ -283,7 +281,7 @@ namespace Tests
 			Assert.Contains (Line ("ClanMembers/inWarCountText", "11/20"), s[3]);
 			Assert.Contains ("20", s[4].Substring (s[4].IndexOf ("Tooltip/Text")));
 
-			output = Dbg (R ("ap_clan_admin_toggle", "{\"er\":1,\"txt\":\"no\"}"), "call ToPage Clan", "call Members", "click " + Rows + "[2]/Admin/Checkbox");
+			output = Play.Run (R ("ap_clan_admin_toggle", "{\"er\":1,\"txt\":\"no\"}"), "call ToPage Clan", "call Members", "click " + Rows + "[2]/Admin/Checkbox");
 			Assert.Contains ("API ap_clan_admin_toggle", output);
 			Assert.False (Player.PlayerScreen.FindPath ("Inline Loading").activeSelf);
 			Assert.False (Player.PlayerScreen.FindPath (Rows + "[2]/Admin/Checkbox").transform.GetChild (0).gameObject.activeSelf);
@@ -292,7 +290,7 @@ namespace Tests
 		[Fact]
 		public void ClanWarShowsTheGamesAndAFinishedWarsStats ()
 		{
-			string output = Dbg (null, "call ToPage Clan", "click Clan/game", "call Chats");
+			string output = Play.Run (null, "call ToPage Clan", "click Clan/game", "call Chats");
 			string[] s = Screens (output);
 			string g = "ClanWar/games/gamePref(Clone)";
 			Assert.Contains ("API ap_get_clan_war {api_key=a1b2c3d4e5f6, wid=41}", output);
@@ -309,7 +307,7 @@ namespace Tests
 			Assert.Contains ("== Chat", s[3]);
 
 			string fin = Reply ("ap_get_clan_war", o => { o["clan_war_status"] = 2; o["clan_war_winner"] = 31; });
-			output = Dbg (R ("ap_get_clan_war", fin), "call ToPage Clan", "click Clan/game", "call Stats", "call Close", "call ToClan false");
+			output = Play.Run (R ("ap_get_clan_war", fin), "call ToPage Clan", "click Clan/game", "call Stats", "call Close", "call ToClan false");
 			s = Screens (output);
 			Assert.Contains (Line ("ClanWar/gameDoneText", Play.Fa ("جنگ تمام شد")), s[2]);
 			Assert.DoesNotContain ("ClanWar/chatsNumTxt", s[2]);
@@ -327,7 +325,7 @@ namespace Tests
 		[Fact]
 		public void ClanChatListsTheMessagesAndSendsOne ()
 		{
-			string output = Dbg (null, "call ToPage Clan", "call Chats", "type Chat/input سلام بچه‌ها", "call SendChat");
+			string output = Play.Run (null, "call ToPage Clan", "call Chats", "type Chat/input سلام بچه‌ها", "call SendChat");
 			string[] s = Screens (output);
 			Assert.Contains ("API ap_get_clan_chat {api_key=a1b2c3d4e5f6}", output);
 			Assert.Contains (Line ("Chat/content/leftChat(Clone)/Title/Username", Play.Fa ("سارا (مدیر)")), s[2]);

@@ -236,7 +236,6 @@ namespace Tests
 			} finally {
 				Console.SetError (console);
 			}
-			File.WriteAllText ("/tmp/gm-dbg.txt", output + "\n#####LOG\n" + log);
 			Assert.Contains (Line ("Result/homeScoreText", "3"), output);
 			Assert.Contains (Line ("Result/awayScoreText", "5"), output);
 			Assert.Contains (Line ("Result/awayRounds/awayRounds", "2"), output);

@@ -123,7 +123,6 @@ namespace Tests
 			Assert.Equal (1, raised);
 			Assert.Equal (40, DataManager.initData.user.param.diamonds);
 			string screen = Player.PlayerScreen.Print ();
-			File.WriteAllText ("/tmp/h345-w.txt", screen);
 			Assert.Contains ("Home/coins  \"99\"", screen);
 			Assert.Contains ("MenuHandler/wealthCoins  \"99\"", screen);
 			Assert.Contains ("MenuHandler/wealthLives  \"0\"", screen);
@@ -200,7 +199,6 @@ namespace Tests
 
 			output = Play.Run (new Dictionary<string, string> { { "ap_search_clan", "<html>502</html>" } }, "call ToPage ClanList");
 			Assert.False (Player.PlayerScreen.FindPath ("Loading").activeSelf);
-			File.WriteAllText ("/tmp/h345-out.txt", output);
 			Assert.Contains (Play.Fa ("ارتباط"), Play.Screen (output));
 		}
 	}

@@ -43,7 +43,6 @@ namespace Tests
 		public void FailedLoginRegistersAndSavesThatKey ()
 		{
 			string output = Play.Run (new Dictionary<string, string> { { "ap_login", "{\"er\":1,\"txt\":\"unknown device\"}" } });
-			File.WriteAllText ("/tmp/h345-reg.txt", output);
 			Assert.Contains ("API ap_register {api_key=, src=bazaar, device_id=", output);
 			Assert.Contains ("API ap_get_init_data {api_key=f6e5d4c3b2a1}", output);
 			Assert.Contains ("f6e5d4c3b2a1", File.ReadAllText (Path.Combine (Application.persistentDataPath, "info.dta")));
@@ -54,7 +53,6 @@ namespace Tests
 		public void ServerErrorShowsItsMessageAndStaysOnTheSplash ()
 		{
 			string output = Play.Run (new Dictionary<string, string> { { "ap_get_init_data", "{\"er\":1,\"txt\":\"تعمیرات\"}" } });
-			File.WriteAllText ("/tmp/h345-err.txt", output);
 			string screen = Play.Screen (output);
 			Assert.Contains ("Popup/contentText  \"" + Play.Fa ("تعمیرات") + "\"", screen);
 			Assert.DoesNotContain ("== Home", screen);

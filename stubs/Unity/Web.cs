@@ -28,7 +28,7 @@ namespace UnityEngine
 			this.url = url;
 			task = Fetch(url, form);
 			lock (pending) pending.Add(this);
-			task.ContinueWith(t => { lock (pending) pending.Remove(this); });
+			task.ContinueWith(t => { lock (pending) pending.Remove(this); }, TaskContinuationOptions.ExecuteSynchronously);
 		}
 
 		static async Task<(byte[], string)> Fetch(string url, WWWForm form)
