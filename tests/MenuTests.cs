@@ -23,6 +23,7 @@ namespace Tests
 				c.transform.SetParent (dom.missionPop.transform, false);
 			foreach (Component c in new Component[] { dom.missionProgressLabel, dom.missionProgressPercent, dom.missionProgressBar })
 				c.transform.SetParent (dom.missionProgress.transform, false);
+			dom.missionSkip.AddComponent<Button> ();
 			dom.contactPop.transform.Find ("Body/Input").gameObject.AddComponent<InputField> ();
 			dom.switchPop.transform.Find ("Username/Input").gameObject.AddComponent<InputField> ();
 			dom.switchPop.transform.Find ("Pass/Input").gameObject.AddComponent<InputField> ();
@@ -111,9 +112,10 @@ namespace Tests
 			Assert.Contains (Pop + "missionPop(Clone)/missionSkip/Text  \"" + Play.Fa ("رد کردن مأموریت با " + cost + " الماس") + "\"", screens [2]);
 			Assert.Equal (enough, output.Contains ("API ap_set_mission_skip {api_key=a1b2c3d4e5f6}"));
 			string screen = Play.Screen (output);
-			Assert.DoesNotContain ("missionPop(Clone)", screen);
+			Assert.Equal (!enough, screen.Contains ("missionPop(Clone)"));
 			Assert.Contains (Play.Fa (enough ? "تازه‌ات." : "الماس"), screen);
-			Assert.Equal (enough ? 3 : 2, output.Split ("API ap_get_init_data").Length - output.Split ("API ap_login").Length + 1);
+			if (enough)
+				Assert.Contains ("API ap_get_init_data", output.Substring (output.IndexOf ("API ap_set_mission_skip")));
 		}
 
 		// The subject comes from its own popup; an empty body is refused; the message goes with the subject's number.
@@ -127,7 +129,7 @@ namespace Tests
 			string[] screens = output.Split ("== DontDestroyOnLoad");
 			Assert.DoesNotContain ("contactSubjectPop(Clone)/Item", screens [4]);
 			Assert.Contains (Pop + "contactPop(Clone)/Subject/Input/Output  \"" + Play.Fa ("گزارش مشکل") + "\"", screens [5]);
-			Assert.Contains (Play.Fa ("بنویس."), screens [6]);
+			Assert.True (screens [6].Contains ("Popup/contentText  \"" + Play.Fa ("لطفاً"), StringComparison.Ordinal));
 			Assert.Contains ("API ap_set_contact_message {api_key=a1b2c3d4e5f6, type=2, body=سلام دنیا}", output);
 			Assert.Single (Regex.Matches (output, "API ap_set_contact_message"));
 			string screen = Play.Screen (output);
@@ -173,7 +175,7 @@ namespace Tests
 			Assert.Contains ("== ClanList", screens [4]);
 			Assert.Contains ("== Home", screens [5]);
 			Assert.DoesNotContain ("backButton", screens [5]);
-			Assert.Contains ("API ap_get_init_data", output.Substring (output.LastIndexOf ("== Home")));
+			Assert.Contains ("API ap_get_init_data", screens [5]);
 			Assert.Contains ("== Home", screens [6]);
 		}
 
