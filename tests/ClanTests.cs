@@ -12,18 +12,11 @@ namespace Tests
 		const string Pop = "Popup/content/content/content(Clone)";
 		const string Rows = "ClanMembers/listWrapper/tablePref(Clone)/adminRowPref(Clone)";
 
-		// A default reply as changed by the test.
-		static string Reply (string api, Action<JObject> change)
-		{
-			JObject o = JObject.Parse (File.ReadAllText (Path.Combine (GameServer.GameServer.DefaultReplies, api + ".json")));
-			change (o);
-			return o.ToString ();
-		}
 
-		static string Clan (Action<JObject> change) { return Reply ("ap_get_clan", change); }
+		static string Clan (Action<JObject> change) { return Play.Reply ("ap_get_clan", change); }
 
 		// The player without a clan.
-		static string NoClan () { return Reply ("ap_get_init_data", o => o["clan_id"] = 0); }
+		static string NoClan () { return Play.Reply ("ap_get_init_data", o => o["clan_id"] = 0); }
 
 		// Another clan, with a password, seen by an outsider.
 		static string Other (Action<JObject> more = null)
@@ -65,7 +58,7 @@ namespace Tests
 		public void ClanListListsPagesSearchesAndOpensAClan ()
 		{
 			string row = "ClanList/listWrapper/tablePref(Clone)/rowPref(Clone)", pag = "ClanList/pagination/paginationPref(Clone)/";
-			string output = Play.Run (R ("ap_search_clan", Reply ("ap_search_clan", o => o["total_clans"] = 12)),
+			string output = Play.Run (R ("ap_search_clan", Play.Reply ("ap_search_clan", o => o["total_clans"] = 12)),
 				"call ToPage ClanList", "click " + pag + "2", "type ClanList/input  پارس ", "call Search", "click " + row + "[1]");
 			string[] s = Screens (output);
 			Assert.Contains ("API ap_search_clan {api_key=a1b2c3d4e5f6, search=, limit=8, page=1}", output);
@@ -306,7 +299,7 @@ namespace Tests
 			Assert.Contains ("API ap_get_clan_chat", output);
 			Assert.Contains ("== Chat", s[3]);
 
-			string fin = Reply ("ap_get_clan_war", o => { o["clan_war_status"] = 2; o["clan_war_winner"] = 31; });
+			string fin = Play.Reply ("ap_get_clan_war", o => { o["clan_war_status"] = 2; o["clan_war_winner"] = 31; });
 			output = Play.Run (R ("ap_get_clan_war", fin), "call ToPage Clan", "click Clan/game", "call Stats", "call Close", "call ToClan false");
 			s = Screens (output);
 			Assert.Contains (Line ("ClanWar/gameDoneText", Play.Fa ("جنگ تمام شد")), s[2]);

@@ -12,13 +12,6 @@ namespace Tests
 	/// <summary>Replies made from the default ones with a few fields changed.</summary>
 	internal static class GameReplies
 	{
-		public static string Edit (string api, Action<JObject> edit)
-		{
-			JObject j = JObject.Parse (File.ReadAllText (Path.Combine (GameServer.GameServer.DefaultReplies, api + ".json")));
-			edit (j);
-			return j.ToString ();
-		}
-
 		public static string Line (string path, string text)
 		{
 			return path + "  \"" + text.Replace ("\n", "\\n") + "\"";
@@ -59,7 +52,7 @@ namespace Tests
 			return Play.WithArgs (new[] { "--data", Path.Combine (dir, "data"), "--replies", Path.Combine (dir, "replies"), "--replies", GameServer.GameServer.DefaultReplies }, commands);
 		}
 
-		static string Init (Action<JObject> edit) { return GameReplies.Edit ("ap_get_init_data", edit); }
+		static string Init (Action<JObject> edit) { return Play.Reply ("ap_get_init_data", edit); }
 
 		[Fact]
 		public void Home_ShowsTheUserAndDonatesByDiamonds ()
@@ -214,7 +207,7 @@ namespace Tests
 
 		static string FinishedGame ()
 		{
-			return GameReplies.Edit ("ap_get_game", j => {
+			return Play.Reply ("ap_get_game", j => {
 				j["game_status"] = 5; j["winner_id"] = 1; j["dbl_exp"] = 1;
 				j["host_crowns"] = 0; j["guest_crowns"] = 3; j["host_money"] = 20; j["guest_money"] = 150; j["host_xp"] = 40; j["guest_xp"] = 120;
 				JToken r = j["rounds"][1];
@@ -271,7 +264,7 @@ namespace Tests
 		[Fact]
 		public void Result_TrueFalseRoundTitle_TurnRunsOutBackHome ()
 		{
-			string game = GameReplies.Edit ("ap_get_game", j => {
+			string game = Play.Reply ("ap_get_game", j => {
 				j["rounds"][1]["round_type"] = 1;
 				j["rounds"][1]["round_wait_start"] = 1600000000;
 			});
@@ -287,7 +280,7 @@ namespace Tests
 		[Fact]
 		public void Result_HostOfANewRoundPicksTheCategory ()
 		{
-			string game = GameReplies.Edit ("ap_get_game", j => {
+			string game = Play.Reply ("ap_get_game", j => {
 				JToken h = j["host"];
 				j["host"] = j["guest"];
 				j["guest"] = h;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
@@ -29,6 +30,14 @@ namespace Tests
 			StringWriter output = new StringWriter ();
 			Player.PlayerScreen.Run (args, new StringReader (string.Join ("\n", commands) + "\n"), output);
 			return output.ToString ();
+		}
+
+		/// <summary>A default reply as changed by the test.</summary>
+		public static string Reply (string api, Action<JObject> change)
+		{
+			JObject o = JObject.Parse (File.ReadAllText (Path.Combine (GameServer.GameServer.DefaultReplies, api + ".json")));
+			change (o);
+			return o.ToString ();
 		}
 
 		/// <summary>The last screen printed.</summary>

@@ -18,12 +18,6 @@ namespace Tests
 		const string Row = "Inbox/tableHolder/rowGroupPrefab(Clone)/rowPrefab(Clone)";
 		const string Table = "Listing/listWrapper/tablePref(Clone)/row4Pref(Clone)";
 
-		static string Reply (string api, Action<JObject> change)
-		{
-			JObject o = JObject.Parse (File.ReadAllText (Path.Combine (GameServer.GameServer.DefaultReplies, api + ".json")));
-			change (o);
-			return o.ToString ();
-		}
 
 		static Dictionary<string, string> R (params string[] kv)
 		{
@@ -76,12 +70,12 @@ namespace Tests
 		[Fact]
 		public void FriendsEmptyListShowsNoResultAndALongOnePages ()
 		{
-			string empty = Play.Screen (Play.Run (R ("ap_get_friends_list", Reply ("ap_get_friends_list", o => o["friends"] = new JArray ())),
+			string empty = Play.Screen (Play.Run (R ("ap_get_friends_list", Play.Reply ("ap_get_friends_list", o => o["friends"] = new JArray ())),
 				"call ToPage Games", "call ToFriendsPage"));
 			Assert.Contains (Line ("Friends/list/pagePrefab(Clone)/noResPrefab(Clone)", Fa ("هنوز دوستی نداری.")), empty);
 			Assert.DoesNotContain ("cellPrefab", empty);
 
-			string[] s = Screens (Play.Run (R ("ap_get_friends_list", Reply ("ap_get_friends_list", o => o["friends"] = Friends (14))),
+			string[] s = Screens (Play.Run (R ("ap_get_friends_list", Play.Reply ("ap_get_friends_list", o => o["friends"] = Friends (14))),
 				"call ToPage Games", "call ToFriendsPage", "click Friends/pagination/paginationPref(Clone)/2"));
 			Assert.Contains (Line ("Friends/list/pagePrefab(Clone)/rowPrefab(Clone)[3]/cellPrefab(Clone)[2]/Name", "f11"), s[2]);
 			Assert.DoesNotContain ("f12", s[2]);
@@ -122,7 +116,7 @@ namespace Tests
 		[Fact]
 		public void ProfileWithoutDonationsLeftOffersTheShop ()
 		{
-			string output = Play.Run (R ("ap_get_profile", Reply ("ap_get_profile", o => o["ld_stat"] = 0)), "call ToMyProfile 102", "call DonateLife");
+			string output = Play.Run (R ("ap_get_profile", Play.Reply ("ap_get_profile", o => o["ld_stat"] = 0)), "call ToMyProfile 102", "call DonateLife");
 			Assert.Contains (Fa ("هدیه"), Top (Play.Screen (output)));
 			Assert.DoesNotContain ("ap_set_life_donation", output);
 		}
@@ -130,7 +124,7 @@ namespace Tests
 		[Fact]
 		public void AvatarFromOwnProfileLocksPricesAndPicks ()
 		{
-			string own = Reply ("ap_get_profile", o => { o["own"] = true; o["user_info"]["id"] = 1; });
+			string own = Play.Reply ("ap_get_profile", o => { o["own"] = true; o["user_info"]["id"] = 1; });
 			string item = "click Popup/content/content/content(Clone)/";
 			string output = Play.Run (R ("ap_get_profile", own), "call ToMyProfile", "click Profile/avatar", item + "16", item + "10", "call Confirm");
 			string[] s = Screens (output);
@@ -147,7 +141,7 @@ namespace Tests
 			Assert.Equal ("10", PlayerScreen.FindPath ("Profile/avatar/Photo").GetComponent<RawImage> ().texture.name);
 			Assert.Equal ("10", DataManager.initData.user.photo);
 
-			output = Play.Run (R ("ap_get_profile", own, "ap_get_avatars", Reply ("ap_get_avatars", o => o["avatars"][2]["price"] = 90000)),
+			output = Play.Run (R ("ap_get_profile", own, "ap_get_avatars", Play.Reply ("ap_get_avatars", o => o["avatars"][2]["price"] = 90000)),
 				"call ToMyProfile", "click Profile/avatar", item + "10");
 			Assert.Contains (Fa ("فروشگاه"), Top (Play.Screen (output)));
 			Assert.DoesNotContain ("ap_set_avatar", output);
@@ -221,7 +215,7 @@ namespace Tests
 		public void InboxPagesKeepOneBar ()
 		{
 			string pag = "Inbox/pagCont/pagePrefab(Clone)";
-			string[] s = Screens (Play.Run (R ("ap_get_user_inbox", Reply ("ap_get_user_inbox", o => o["section_count"] = 15)),
+			string[] s = Screens (Play.Run (R ("ap_get_user_inbox", Play.Reply ("ap_get_user_inbox", o => o["section_count"] = 15)),
 				"call ToPage Inbox", "click " + pag + "/2", "call TabClick 3"));
 			Assert.Contains (Row + "[8]", s[1]);
 			Assert.DoesNotContain (Row + "[9]", s[1]);
@@ -251,7 +245,7 @@ namespace Tests
 			Assert.Contains ("== Profile", s[8]);
 
 			JArray rows = new JArray (Enumerable.Range (0, 15).Select (i => new JObject { ["id"] = 300 + i, ["fn"] = "p" + i, ["lvl"] = 5 }));
-			s = Screens (Play.Run (R ("ap_get_users_lists", Reply ("ap_get_users_lists", o => o["result"]["1"] = rows)),
+			s = Screens (Play.Run (R ("ap_get_users_lists", Play.Reply ("ap_get_users_lists", o => o["result"]["1"] = rows)),
 				"call ToPage Listing", "click Listing/pagination/paginationPref(Clone)/2"));
 			Assert.Contains (Line (Table + "[9]/Name", "p9"), s[1]);
 			Assert.DoesNotContain ("\"p10\"", s[1]);

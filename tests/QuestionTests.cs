@@ -39,7 +39,7 @@ namespace Tests
 		{
 			Dictionary<string, string> replies = new Dictionary<string, string> ();
 			if (trueFalse)
-				replies["ap_get_round"] = GameReplies.Edit ("ap_get_round", j => {
+				replies["ap_get_round"] = Play.Reply ("ap_get_round", j => {
 					j["round_type"] = 1;
 					j["round_questions"][0]["question_correct_ans"] = 2;
 					j["round_questions"][0]["question_ans_freq"] = JObject.Parse ("{\"1\":30,\"2\":70}");
@@ -111,7 +111,7 @@ namespace Tests
 			Assert.Contains ("Question/cards/2  [button off]", screens[10]);
 			Assert.Contains ("! Question/cards/2 is not shown or not interactable", output);
 
-			output = Play.Run (new Dictionary<string, string> { { "ap_get_init_data", GameReplies.Edit ("ap_get_init_data", j => j["user"]["param"]["money"] = 50) } },
+			output = Play.Run (new Dictionary<string, string> { { "ap_get_init_data", Play.Reply ("ap_get_init_data", j => j["user"]["param"]["money"] = 50) } },
 				ToQuestion.Concat (new[] { "click Question/cards/1" }).ToArray ());
 			string screen = Play.Screen (output);
 			Assert.Contains ("Question/cards/1  [button]", screen);
@@ -122,7 +122,7 @@ namespace Tests
 		[Fact]
 		public void SinglePlayerKeepsTheRecordSavesOnceARoundAndEnds ()
 		{
-			string init = GameReplies.Edit ("ap_get_init_data", j => j["user"]["param"]["single_game_record"] = 1);
+			string init = Play.Reply ("ap_get_init_data", j => j["user"]["param"]["single_game_record"] = 1);
 			string output = Play.Run (new Dictionary<string, string> { { "ap_get_init_data", init } },
 				"call StartSingleplayerGame", "click " + Answers + "[2]", "click Question/nextButton",
 				"click " + Answers + "[1]", "call SaveMe", "click Question/nextButton",
