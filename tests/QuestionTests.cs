@@ -49,7 +49,7 @@ namespace Tests
 			string screen = Play.Screen (output);
 			Assert.Contains (Line ("Question/questionIndex", "1/3"), screen);
 			Assert.Contains (Line ("Question/questionCategory", Play.Fa (trueFalse ? "درست یا نادرست" : "ورزش")), screen);
-			Assert.Contains (buttons + "[1]  [button off] \"" + Play.Fa (trueFalse ? "نادرست" : "۱۹۹۸") + "\"", screen);
+			Assert.Contains (buttons + "[1]  [button off] \"" + Play.Fa (trueFalse ? "نادرست" : "1998") + "\"", screen);
 			Assert.Contains (Line (buttons + "[1]/answerStatPref", trueFalse ? "70%" : "31%"), screen);
 			Assert.Contains (Line (buttons + "/answerStatPref", trueFalse ? "30%" : "46%"), screen);
 			Assert.Equal (trueFalse ? 2 : 4, screen.Split ('\n').Count (l => l.StartsWith (buttons) && l.Contains ("[button off]")));

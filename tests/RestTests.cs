@@ -199,7 +199,7 @@ namespace Tests
 			Assert.Equal (4, WindowManager.GetWinParams ("Listing")["tab"]);
 			Assert.Contains ("Prize/chanceText  \"x2\"", s[4]);
 			Assert.Contains ("mainRowPref(Clone)[1]/Name  \"" + Play.Fa ("حسین") + "\"", s[5]);
-			Assert.Contains ("otherRowPref(Clone)/Prize  \"" + Play.Fa ("۱۰۰ الماس") + "\"", s[5]);
+			Assert.Contains ("otherRowPref(Clone)/Prize  \"" + Play.Fa ("100 الماس") + "\"", s[5]);
 			Assert.Contains ("API ap_get_profile {" + Key + ", uid=105}", o);
 		}
 
