@@ -84,7 +84,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CardsWorkOncePerRoundAndCostTheirPrice ()
+		public void CardsWorkOncePerQuestionAndCostTheirPrice ()
 		{
 			string output = Play.Run (null, ToQuestion.Concat (new[] {
 				"click Question/cards/1", "click Question/cards/2", "wait 2", "click Question/cards/3",
@@ -106,10 +106,10 @@ namespace Tests
 			Assert.Contains ("Question/nextButton  [button]", screens[8]);
 			Assert.Contains (Line ("MenuHandler/wealthCoins", "12,250"), screens[8]);
 			Assert.Contains (Line ("MenuHandler/wealthDiamonds", "38"), screens[8]);
-			// Used cards stay used on the next question.
+			// A card used on one question is there again on the next.
 			Assert.Contains (Line ("Question/questionIndex", "2/3"), screens[10]);
 			Assert.Contains ("Question/cards/2  [button off]", screens[10]);
-			Assert.Contains ("! Question/cards/2 is not shown or not interactable", output);
+			Assert.DoesNotContain ("! Question/cards/2", output);
 
 			output = Play.Run (new Dictionary<string, string> { { "ap_get_init_data", Play.Reply ("ap_get_init_data", j => j["user"]["param"]["money"] = 50) } },
 				ToQuestion.Concat (new[] { "click Question/cards/1" }).ToArray ());

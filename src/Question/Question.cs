@@ -190,7 +190,6 @@ namespace Question {
 			data.maxTime = round.qtime;
 			data.record.world = round.world_record;
 			data.usedCards.Clear();
-			Cards();
 			dom.singleButtons.SetActive(false);
 			dom.record.SetActive(data.gameType == 1);
 			UpdateRecord();
@@ -237,6 +236,7 @@ namespace Question {
 		void ShowQuestion () {
 			QuestionData q = data.round.round_questions[data.questionIdx];
 			data.question = q;
+			Cards();
 			data.firstChance = 0;
 			data.freezeTimer = 0;
 			dom.questionText.text = Helpers.PersianWrap(q.question_text, data.qstWrapSize);
@@ -363,12 +363,12 @@ namespace Question {
 
 		/// <summary>
 		/// Cards: 1 removes wrong answers but two, 2 freezes the timer, 3 gives a second chance,
-		/// 4 shows the other players' answers. Each is usable once a round and costs its "v" in
+		/// 4 shows the other players' answers. Each is usable once a question and costs its "v" in
 		/// coins ("t" 1) or diamonds ("t" 2).
 		/// </summary>
 		void UseCard (int cardId, GameObject card) {
 			Helpers.ClickSound();
-			if (data.question == null || data.roundAnswers.ContainsKey(data.questionIdx) || data.usedCards.Contains(cardId)) return;
+			if (data.question == null || data.roundAnswers.ContainsKey(data.questionIdx)) return;
 			Dictionary<string, int> inf = data.cards[cardId.ToString()];
 			UserParamsData user = DataManager.initData.user.param;
 			bool diam = inf["t"] == 2;
