@@ -65,6 +65,10 @@ public class APIManager : Singleton<APIManager> {
 		if (res.txt == null) {
 			res.txt = string.Empty;
 		}
+		// The wealth that the reply carries replaces the wallet's.
+		if (res.gen != null) {
+			Helpers.UpdateWealth(res.gen);
+		}
 		if (res.achs != null) {
 			foreach (Achievement ach in res.achs) {
 				DataManager.AddAchPop(ach);

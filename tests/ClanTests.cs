@@ -152,6 +152,7 @@ namespace Tests
 			Assert.Contains ("1000", s[2]);
 			Assert.Contains ("API ap_set_clan_donation {api_key=a1b2c3d4e5f6}", output);
 			Assert.Contains (Line ("Clan/clanCoins", "126,000"), s[3]);
+			Assert.Contains (Line ("MenuHandler/wealthCoins", "11,500"), s[3]);
 			Assert.Contains (Play.Fa ("ممنون"), Top (s[3]));
 			Assert.Contains (Play.Fa ("سازنده"), Top (s[5]));
 			Assert.DoesNotContain ("ap_set_clan_kick", output);

@@ -59,7 +59,6 @@ namespace Tests
 		{
 			string output = Play.Run (null, "call Tooltip charity", "call CharityPop", "click Popup/content/content/charityPop(Clone)/Diamond Button");
 			string home = output.Substring (0, output.IndexOf ("API ap_set_instant_charity_help", StringComparison.Ordinal));
-			Assert.Contains (Line ("Home/username", Fa ("منصور")), home);
 			Assert.Contains (Line ("Home/crowns", "120"), home);
 			Assert.Contains (Line ("Home/coins", "12,500"), home);
 			Assert.Contains (Line ("Home/diamonds", "40"), home);

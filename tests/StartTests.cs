@@ -34,7 +34,6 @@ namespace Tests
 			Assert.DoesNotContain ("API ap_register", second);
 			Assert.Contains ("API ap_get_init_data {api_key=a1b2c3d4e5f6}", second);
 			string screen = Play.Screen (second);
-			Assert.Contains ("Home/username  \"" + Play.Fa ("منصور") + "\"", screen);
 			foreach (string shown in new[] { "coins  \"12,500\"", "diamonds  \"40\"", "lives  \"4\"", "level  \"14\"" })
 				Assert.Contains ("Home/" + shown, screen);
 		}

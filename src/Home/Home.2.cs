@@ -210,7 +210,6 @@ namespace Home {
 		private void UserInfo(int step = 0) { // 0 : all, 1 : life, 2 : picture, 3 : wealth
 			this.data.user = DataManager.initData.user;
 			if (step == 0) {
-				dom.username.text = Helpers.Persian(data.user.first_name);
 				dom.crowns.text = Helpers.NumberFormat(data.user.param.crowns);
 			}
 			if (step == 0 || step == 2) {

@@ -13,7 +13,6 @@ namespace Home
         //User Infos
         [Header("User Info")]
         public GameObject avatar;
-        public Text username;
         /// <summary>
         /// These texts are filled from the user's data when the home page is built.
         /// </summary>

@@ -91,7 +91,7 @@ namespace Inbox
 
 		private void SetPagination ()
 		{
-			// Each call with enough messages makes a new pagination object; any earlier one is not
+			// Each call with enough messages makes a new pagination object; any earlier one is
 			// destroyed first.
 			if (data.main.section_count > rowCount) {
 				Destroy (dom.pagin);

@@ -364,10 +364,10 @@ public class Result : GameScene {
 					// A negative ans means no answer was given. Otherwise ans is 1-based into
 					// question_answers. In true/false rounds, 2 means false and anything else
 					// means true.
-					if(answ.ans < 0) youSel = Helpers.Lang("result", "msg_no_answer");
-					else if(round.round_type == 1) youSel = Helpers.Lang("question", answ.ans != 2 ? "true" : "false");
+					if(answ.ans < 0) youSel = Helpers.Lang("result", "msg_no_answer", false);
+					else if(round.round_type == 1) youSel = Helpers.Lang("question", answ.ans != 2 ? "true" : "false", false);
 					else youSel = qData.question_answers[answ.ans-1];
-					string totTtip = Helpers.Lang("result", "msg_question_ttip").Replace("{qst}", qData.question_text).Replace("{cr}", round.round_type != 1 ? qData.question_answers[qData.question_correct_ans-1] : Helpers.Lang("question", qData.question_correct_ans != 2 ? "true" : "false")).Replace("{ans}", youSel);
+					string totTtip = Helpers.Lang("result", "msg_question_ttip", false).Replace("{qst}", qData.question_text).Replace("{cr}", round.round_type != 1 ? qData.question_answers[qData.question_correct_ans-1] : Helpers.Lang("question", qData.question_correct_ans != 2 ? "true" : "false", false)).Replace("{ans}", youSel);
 					Helpers.Tooltip(qstRect.GetInstanceID().ToString(), qstRect, totTtip, 0.8f);
 				});
 			}
@@ -455,10 +455,10 @@ public class Result : GameScene {
 					{"data", JsonWriter.Serialize(new Dictionary<string, object>() { {"gid", data.game.game_id} })}
 				}, (res, ret) => {
 					if(ret == APIRetType.Success) {
-						Helpers.ShowMessage(Helpers.Lang("result", "msg_double_xp_success"), "success");
+						Helpers.ShowMessage(Helpers.Lang("result", "msg_double_xp_success", false), "success");
 						data.game.dbl_exp = 2;
 					} else {
-						Helpers.ShowMessage(Helpers.Lang("generic", "msg_server_error_continue"), "error");
+						Helpers.ShowMessage(Helpers.Lang("generic", "msg_server_error_continue", false), "error");
 					}
 					Helpers.InlineLoading(false);
 				});
