@@ -1,4 +1,4 @@
-// Stands in for the OneSignal push-notification SDK: keeps the handlers; Deliver (the Player's `notify`) calls them.
+// Stands in for the OneSignal push-notification SDK: keeps the handlers; the Player's `notify` (Receive) and `open` (Open) call them.
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using Pathfinding.Serialization.JsonFx;
@@ -40,21 +40,31 @@ public static class OneSignal
 		Tags[key] = value;
 	}
 
-	// Host hook: json = {"body": "...", "additionalData": {...}[, "androidNotificationId": n]}.
-	public static void Deliver (string json)
+	// Host hooks: json = {"body": "...", "additionalData": {...}[, "androidNotificationId": n]}.
+	// Received while the game is in focus (InFocusDisplaying None): only the received handler runs.
+	public static void Receive (string json)
+	{
+		if (receivedHandler != null)
+			receivedHandler (Note (json));
+	}
+
+	// Tapped in the phone's tray: only the opened handler runs.
+	public static void Open (string json)
+	{
+		if (openedHandler != null)
+			openedHandler (new OSNotificationOpenedResult { notification = Note (json) });
+	}
+
+	static OSNotification Note (string json)
 	{
 		JObject o = JObject.Parse (json);
-		OSNotification note = new OSNotification {
+		return new OSNotification {
 			androidNotificationId = o["androidNotificationId"] != null ? (int)o["androidNotificationId"] : ++lastId,
 			payload = new OSNotificationPayload {
 				body = (string)o["body"],
 				additionalData = o["additionalData"] != null ? (Dictionary<string, object>)PlainObjectConverter.Plain (o["additionalData"]) : null
 			}
 		};
-		if (receivedHandler != null)
-			receivedHandler (note);
-		if (openedHandler != null)
-			openedHandler (new OSNotificationOpenedResult { notification = note });
 	}
 }
 

@@ -179,18 +179,26 @@ namespace Tests
 			Assert.Contains ("== Home", screens [6]);
 		}
 
-		// A push received while playing shows the banner; one that names a game opens it on a click, a plain one is not clickable.
+		// A push received while playing shows the banner, unless it is for another account; one that names a game opens it
+		// on a touch of the banner, a plain one is not touchable; any touch closes the banner.
 		[Fact]
 		public void NotificationBannerShowsAndOpensItsWindow ()
 		{
-			string output = Run (null, "notify {\"androidNotificationId\":9101,\"body\":\"خبر تازه\"}", "notify {\"androidNotificationId\":9102,\"body\":\"نوبت توست\",\"additionalData\":{\"gid\":77}}", "click MenuHandler/inlineNote/button");
+			string output = Run (null, "notify {\"androidNotificationId\":9101,\"body\":\"خبر تازه\"}", "click MenuHandler/openButton",
+				"notify {\"body\":\"برای دیگری\",\"additionalData\":{\"uid\":999,\"gid\":5}}",
+				"notify {\"androidNotificationId\":9102,\"body\":\"نوبت توست\",\"additionalData\":{\"gid\":77}}", "click MenuHandler/inlineNote/button");
 			string[] screens = output.Split ("== DontDestroyOnLoad");
 			Assert.Contains ("MenuHandler/inlineNote/text  \"" + Play.Fa ("خبر تازه") + "\"", screens [2]);
 			Assert.Contains ("MenuHandler/inlineNote/button  [button off]", screens [2]);
-			Assert.Contains ("MenuHandler/inlineNote/text  \"" + Play.Fa ("نوبت توست") + "\"", screens [3]);
-			Assert.Contains ("MenuHandler/inlineNote/button  [button]", screens [3]);
-			Assert.Contains ("API ap_get_game {api_key=a1b2c3d4e5f6, gid=77}", output);
-			Assert.Contains ("== Result", Play.Screen (output));
+			Assert.DoesNotContain ("inlineNote", screens [3]);
+			Assert.DoesNotContain ("inlineNote", screens [4]);
+			Assert.DoesNotContain ("gid=5", output);
+			Assert.Contains ("MenuHandler/inlineNote/text  \"" + Play.Fa ("نوبت توست") + "\"", screens [5]);
+			Assert.Contains ("MenuHandler/inlineNote/button  [button]", screens [5]);
+			Assert.DoesNotContain ("ap_get_game", screens [4]);
+			Assert.Single (Regex.Matches (output, "API ap_get_game \\{api_key=a1b2c3d4e5f6, gid=77\\}"));
+			Assert.Contains ("== Result", screens [6]);
+			Assert.DoesNotContain ("inlineNote", screens [6]);
 		}
 	}
 }

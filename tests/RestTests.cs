@@ -272,24 +272,21 @@ namespace Tests
 			Assert.Contains ("Questions/pag/pag/2  [button off]", s[2]);
 		}
 
+		// Tapped in the phone's tray: each opens its window, once per notification.
 		[Fact]
-		public void NotificationsWhilePlayingShowTheBannerAndOpenTheirWindowOnce ()
+		public void NotificationsOpenedFromTheTrayOpenTheirWindowOnce ()
 		{
-			string o = Play.Run (null, "notify {\"body\":\"برای دیگری\",\"additionalData\":{\"uid\":999},\"androidNotificationId\":105}",
-				"notify {\"body\":\"برای من\",\"additionalData\":{\"uid\":1},\"androidNotificationId\":106}",
-				"notify {\"body\":\"بازی تمام شد\",\"additionalData\":{\"gid\":5},\"androidNotificationId\":107}",
-				"notify {\"body\":\"بازی تمام شد\",\"additionalData\":{\"gid\":5},\"androidNotificationId\":107}",
-				"notify {\"body\":\"کلن\",\"additionalData\":{\"cid\":31},\"androidNotificationId\":108}",
-				"notify {\"body\":\"جنگ\",\"additionalData\":{\"cwid\":12},\"androidNotificationId\":109}");
+			string o = Play.Run (null, "open {\"body\":\"بازی تمام شد\",\"additionalData\":{\"gid\":5},\"androidNotificationId\":107}",
+				"open {\"body\":\"بازی تمام شد\",\"additionalData\":{\"gid\":5},\"androidNotificationId\":107}",
+				"open {\"body\":\"کلن\",\"additionalData\":{\"cid\":31},\"androidNotificationId\":108}",
+				"open {\"body\":\"جنگ\",\"additionalData\":{\"cwid\":12},\"androidNotificationId\":109}");
 			string[] s = Screens (o);
+			Assert.Contains ("== Result", s[1]);
 			Assert.DoesNotContain ("inlineNote/text", s[1]);
-			Assert.Contains ("inlineNote/text  \"" + Play.Fa ("برای من") + "\"", s[2]);
-			Assert.Contains ("inlineNote/text  \"" + Play.Fa ("بازی تمام شد") + "\"", s[3]);
-			Assert.Contains ("== Result", s[3]);
 			Assert.Equal (1, Count (o, "API ap_get_game {" + Key + ", gid=5}"));
 			Assert.Contains ("API ap_get_clan {" + Key + ", cid=31}", o);
 			Assert.Contains ("API ap_get_clan_war {" + Key + ", wid=12}", o);
-			Assert.Contains ("== ClanWar", s[6]);
+			Assert.Contains ("== ClanWar", s[4]);
 		}
 
 		[Fact]

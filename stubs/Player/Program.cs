@@ -76,6 +76,8 @@ namespace Player
 			case "click":
 				Button b = Get<Button> (rest);
 				EventSystem.current.SetSelectedGameObject (b.gameObject);
+				// A touch: the mouse button 0 is down for the next frame.
+				Engine.Click ();
 				b.onClick.Invoke ();
 				break;
 			case "type":
@@ -96,13 +98,16 @@ namespace Player
 				Engine.PressKey (KeyCode.Escape);
 				break;
 			case "notify":
-				OneSignal.Deliver (rest);
+				OneSignal.Receive (rest);
+				break;
+			case "open":
+				OneSignal.Open (rest);
 				break;
 			case "wait":
 				Engine.Run (float.Parse (rest, System.Globalization.CultureInfo.InvariantCulture));
 				break;
 			default:
-				throw new Exception ("commands: click PATH, call METHOD [ARG], type PATH TEXT, toggle PATH, back, notify JSON, wait SECONDS, show, quit");
+				throw new Exception ("commands: click PATH, call METHOD [ARG], type PATH TEXT, toggle PATH, back, notify JSON, open JSON, wait SECONDS, show, quit");
 			}
 			Engine.RunUntilIdle ();
 		}
