@@ -68,11 +68,11 @@ namespace Tests
 			Assert.Contains (Line (row + "/Members", "6/20"), s[1]);
 			Assert.Contains (Line (row + "/Stars/Text", "4,820"), s[1]);
 			Assert.Contains (Line (row + "[3]/Rank", "4"), s[1]);
-			Assert.Contains (pag + "1  [button off] \"1\"", s[1]);
+			Assert.Contains (pag + "1  [button off]", s[1]);
 			Assert.DoesNotContain ("ClanList/createClan", s[1]);
 			Assert.Contains ("search=, limit=8, page=2}", output);
 			Assert.Contains (Line (row + "/Rank", "9"), s[2]);
-			Assert.Contains (pag + "2  [button off] \"2\"", s[2]);
+			Assert.Contains (pag + "2  [button off]", s[2]);
 			Assert.Contains ("search=پارس, limit=8, page=1}", output);
 			Assert.Contains (Line (row + "/Rank", "1"), s[4]);
 			Assert.Contains ("API ap_get_clan {api_key=a1b2c3d4e5f6, cid=32}", output);

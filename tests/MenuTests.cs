@@ -13,32 +13,6 @@ namespace Tests
 	{
 		const string Pop = "Popup/content/content/";
 
-		// What the first scene holds: the mission's parts inside its popup, the input fields of the contact and switch popups.
-		static void MenuScene (GameObject root)
-		{
-			if (root.name != "MenuHandler")
-				return;
-			MenuHandler.Dom dom = root.GetComponent<MenuHandler.MenuHandler> ().dom;
-			foreach (Component c in new Component[] { dom.missionDesc, dom.missionProgress.transform, dom.missionPrize, dom.missionPrizeLabel, dom.missionSkip.transform })
-				c.transform.SetParent (dom.missionPop.transform, false);
-			foreach (Component c in new Component[] { dom.missionProgressLabel, dom.missionProgressPercent, dom.missionProgressBar })
-				c.transform.SetParent (dom.missionProgress.transform, false);
-			dom.missionSkip.AddComponent<Button> ();
-			dom.contactPop.transform.Find ("Body/Input").gameObject.AddComponent<InputField> ();
-			dom.switchPop.transform.Find ("Username/Input").gameObject.AddComponent<InputField> ();
-			dom.switchPop.transform.Find ("Pass/Input").gameObject.AddComponent<InputField> ();
-		}
-
-		static string Run (Dictionary<string, string> replies, params string[] commands)
-		{
-			Engine.SceneBuilt = MenuScene;
-			try {
-				return Play.Run (replies, commands);
-			} finally {
-				Engine.SceneBuilt = null;
-			}
-		}
-
 		static string Init (Func<string, string> change)
 		{
 			return change (File.ReadAllText (Path.Combine (GameServer.GameServer.DefaultReplies, "ap_get_init_data.json")));
@@ -48,18 +22,18 @@ namespace Tests
 		[Fact]
 		public void TopMenuShowsTheCountersAndTheWealth ()
 		{
-			string screen = Play.Screen (Run (null));
+			string screen = Play.Screen (Play.Run (null));
 			Assert.Contains ("MenuHandler/msgCount/msgCount/msgCount  \"2\"", screen);
 			Assert.Contains ("MenuHandler/noteCount/noteCount/noteCount  \"1\"", screen);
 			Assert.Contains ("MenuHandler/missCount/missCount/missCount  \"1\"", screen);
 			Assert.Contains ("MenuHandler/wealthCoins  \"12,500\"", screen);
 			Assert.Contains ("MenuHandler/wealthDiamonds  \"40\"", screen);
 			Assert.Contains ("MenuHandler/wealthLives  \"4\"", screen);
-			Assert.Contains ("MenuHandler/itemsPanel/content/Clan/Text  \"" + Play.Fa ("کلن من") + "\"", Run (null, "click MenuHandler/openButton"));
+			Assert.Contains ("MenuHandler/itemsPanel/content/Clan/Text  \"" + Play.Fa ("کلن من") + "\"", Play.Run (null, "click MenuHandler/openButton"));
 
 			string none = Init (j => Regex.Replace (j, "\"mission\":\\{[^}]*\\}", "\"mission\":null")
 				.Replace ("\"unread_messages\":2", "\"unread_messages\":0").Replace ("\"unread\":1", "\"unread\":0").Replace ("\"clan_id\":31", "\"clan_id\":0"));
-			string output = Run (new Dictionary<string, string> { { "ap_get_init_data", none } }, "click MenuHandler/openButton");
+			string output = Play.Run (new Dictionary<string, string> { { "ap_get_init_data", none } }, "click MenuHandler/openButton");
 			screen = Play.Screen (output);
 			Assert.Contains ("== Home", screen);
 			Assert.DoesNotContain ("Count/", screen);
@@ -74,7 +48,7 @@ namespace Tests
 		[InlineData ("About", "about")]
 		public void SideItemsOpenTheirPopups (string item, string title)
 		{
-			string output = Run (null, "click MenuHandler/openButton", "click MenuHandler/itemsPanel/content/" + item);
+			string output = Play.Run (null, "click MenuHandler/openButton", "click MenuHandler/itemsPanel/content/" + item);
 			string screen = Play.Screen (output);
 			Assert.Contains ("Popup/title  \"" + Helpers.Lang ("menu", title) + "\"", screen);
 			Assert.DoesNotContain ("MenuHandler/itemsPanel", screen);
@@ -87,7 +61,7 @@ namespace Tests
 		public void NotesPopupMarksANoteRead (bool ok)
 		{
 			Dictionary<string, string> replies = ok ? null : new Dictionary<string, string> { { "ap_set_note_read", "{\"er\":1,\"txt\":\"\"}" } };
-			string output = Run (replies, "click MenuHandler/noteCount", "click " + Pop + "notesPop(Clone)/1/Button");
+			string output = Play.Run (replies, "click MenuHandler/noteCount", "click " + Pop + "notesPop(Clone)/1/Button");
 			string[] screens = output.Split ("== DontDestroyOnLoad");
 			Assert.Contains (Pop + "notesPop(Clone)/1/Button  [button]", screens [2]);
 			Assert.Contains (Pop + "notesPop(Clone)/2/Text  \"" + Play.Fa ("سارا درخواست دوستی شما را پذیرفت") + "\"", screens [2]);
@@ -104,7 +78,7 @@ namespace Tests
 		public void MissionPopupSkipsForDiamonds (int cost, bool enough)
 		{
 			string init = Init (j => j.Replace ("\"mission_skip_cost\":10", "\"mission_skip_cost\":" + cost));
-			string output = Run (new Dictionary<string, string> { { "ap_get_init_data", init } }, "click MenuHandler/missCount", "click " + Pop + "missionPop(Clone)/missionSkip");
+			string output = Play.Run (new Dictionary<string, string> { { "ap_get_init_data", init } }, "click MenuHandler/missCount", "click " + Pop + "missionPop(Clone)/missionSkip");
 			string[] screens = output.Split ("== DontDestroyOnLoad");
 			Assert.DoesNotContain ("missCount/missCount", screens [2]);
 			Assert.Contains (Pop + "missionPop(Clone)/missionProgress/missionProgressPercent  \"33%\"", screens [2]);
@@ -122,7 +96,7 @@ namespace Tests
 		[Fact]
 		public void ContactSendsTheSubjectAndTheBody ()
 		{
-			string output = Run (null, "click MenuHandler/openButton", "click MenuHandler/itemsPanel/content/Contact",
+			string output = Play.Run (null, "click MenuHandler/openButton", "click MenuHandler/itemsPanel/content/Contact",
 				"click " + Pop + "contactPop(Clone)/Subject/Input", "toggle " + Pop + "contactSubjectPop(Clone)/2",
 				"call Confirm", "call Close",
 				"type " + Pop + "contactPop(Clone)/Body/Input  سلام <b>دنیا</b> ", "call Confirm");
@@ -147,15 +121,9 @@ namespace Tests
 			Directory.CreateDirectory (replies);
 			File.WriteAllText (Path.Combine (data, "info.dta"), "{\"apiKey\":\"a1b2c3d4e5f6\"}");
 			File.WriteAllText (Path.Combine (replies, "ap_login.json"), "{\"er\":0,\"txt\":\"\",\"result\":\"k2k2\"}");
-			Engine.SceneBuilt = MenuScene;
-			string output;
-			try {
-				output = Play.WithArgs (new[] { "--data", data, "--replies", replies, "--replies", GameServer.GameServer.DefaultReplies },
-					"click MenuHandler/openButton", "click MenuHandler/itemsPanel/content/Switch",
-					"type " + Pop + "switchPop(Clone)/Username/Input sara", "type " + Pop + "switchPop(Clone)/Pass/Input 4821", "call Confirm");
-			} finally {
-				Engine.SceneBuilt = null;
-			}
+			string output = Play.WithArgs (new[] { "--data", data, "--replies", replies, "--replies", GameServer.GameServer.DefaultReplies },
+				"click MenuHandler/openButton", "click MenuHandler/itemsPanel/content/Switch",
+				"type " + Pop + "switchPop(Clone)/Username/Input sara", "type " + Pop + "switchPop(Clone)/Pass/Input 4821", "call Confirm");
 			Assert.Contains ("API ap_login {api_key=a1b2c3d4e5f6, username=sara, pass=4821, device_id=", output);
 			Assert.Contains ("API ap_get_init_data {api_key=k2k2}", output);
 			Assert.Equal ("{\"apiKey\":\"k2k2\"}", File.ReadAllText (Path.Combine (data, "info.dta")));
@@ -167,7 +135,7 @@ namespace Tests
 		[Fact]
 		public void TopButtonsNavigate ()
 		{
-			string output = Run (null, "call ToPage ClanList", "click MenuHandler/pageHelp", "click MenuHandler/backButton", "click MenuHandler/homeButton", "click MenuHandler/reloadButton");
+			string output = Play.Run (null, "call ToPage ClanList", "click MenuHandler/pageHelp", "click MenuHandler/backButton", "click MenuHandler/homeButton", "click MenuHandler/reloadButton");
 			string[] screens = output.Split ("== DontDestroyOnLoad");
 			Assert.Contains ("== Page", screens [3]);
 			Assert.Contains ("Page/title  \"" + Play.Fa ("فهرست کلن‌ها") + "\"", screens [3]);
@@ -184,7 +152,7 @@ namespace Tests
 		[Fact]
 		public void NotificationBannerShowsAndOpensItsWindow ()
 		{
-			string output = Run (null, "notify {\"androidNotificationId\":9101,\"body\":\"خبر تازه\"}", "click MenuHandler/openButton",
+			string output = Play.Run (null, "notify {\"androidNotificationId\":9101,\"body\":\"خبر تازه\"}", "click MenuHandler/openButton",
 				"notify {\"body\":\"برای دیگری\",\"additionalData\":{\"uid\":999,\"gid\":5}}",
 				"notify {\"androidNotificationId\":9102,\"body\":\"نوبت توست\",\"additionalData\":{\"gid\":77}}", "click MenuHandler/inlineNote/button");
 			string[] screens = output.Split ("== DontDestroyOnLoad");

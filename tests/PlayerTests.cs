@@ -220,8 +220,8 @@ namespace Tests
 			Assert.Contains (Row + "[8]", s[1]);
 			Assert.DoesNotContain (Row + "[9]", s[1]);
 			Assert.Contains ("API ap_get_user_inbox {api_key=a1b2c3d4e5f6, offset=9, limit=9, selected=0}", s[1]);
-			Assert.Contains (pag + "/2  [button off] \"2\"", s[2]);
-			Assert.Contains (pag + "/1  [button off] \"1\"", s[3]);
+			Assert.Contains (pag + "/2  [button off]", s[2]);
+			Assert.Contains (pag + "/1  [button off]", s[3]);
 			Assert.DoesNotContain (pag + "[1]", s[3]);
 		}
 

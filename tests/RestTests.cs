@@ -19,43 +19,6 @@ namespace Tests
 		// A Shop item in the shop's popup, by tab/row/code.
 		const string Item = "Popup/content/content/content/content/content/content(Clone)/";
 
-		// What the Shop scene holds: contents "0".."3" in the inactive content, tab buttons "N/Tab", a Button on the item.
-		static void ShopScene (GameObject root)
-		{
-			if (root.name != "Shop")
-				return;
-			Transform content = root.transform.Find ("content");
-			for (int i = 0; i < 4; i++) {
-				Transform c = root.transform.Find ("contents[" + i + "]");
-				c.SetParent (content, false);
-				c.name = i.ToString ();
-				root.transform.Find ("tabsPref/" + i + "/Tab").gameObject.AddComponent<Button> ();
-			}
-			root.transform.Find ("itemPref").GetComponent<Button> ();
-			content.gameObject.SetActive (false);
-		}
-
-		// PrizeWinners rows hold the prize and the name Texts; Questions' pager is hidden until it pages.
-		static void ListScenes (GameObject root)
-		{
-			if (root.name == "PrizeWinners")
-				foreach (string row in new[] { "mainRowPref", "otherRowPref" })
-					foreach (string t in new[] { "Prize", "Name" })
-						new GameObject (t).AddComponent<Text> ().transform.SetParent (root.transform.Find (row), false);
-			if (root.name == "Questions")
-				root.transform.Find ("pag").gameObject.SetActive (false);
-		}
-
-		static string Run (Action<GameObject> scene, Dictionary<string, string> replies, params string[] commands)
-		{
-			Engine.SceneBuilt = scene;
-			try {
-				return Play.Run (replies, commands);
-			} finally {
-				Engine.SceneBuilt = null;
-			}
-		}
-
 		static Dictionary<string, string> R (string api, string json)
 		{
 			return new Dictionary<string, string> { { api, json } };
@@ -112,7 +75,7 @@ namespace Tests
 		[Fact]
 		public void ShopSellsForCoinsSendsMoneyToTheMarketAndVideoToTapsell ()
 		{
-			string o = Run (ShopScene, null, "call ToShop 1", "click " + Item + "1/rowPref(Clone)/121", "call Close",
+			string o = Play.Run (null, "call ToShop 1", "click " + Item + "1/rowPref(Clone)/121", "call Close",
 				"click Popup/content/content/tabsPref(Clone)/2/Tab", "click " + Item + "2/rowPref(Clone)/l1", "call Close",
 				"click " + Item + "2/rowPref(Clone)[1]/vl", "call Close", "call Close");
 			string[] s = Screens (o);
@@ -137,7 +100,7 @@ namespace Tests
 		[Fact]
 		public void ShopPaidPurchaseIsCreditedAndReportedToTheLowWealthCaller ()
 		{
-			Run (ShopScene, null, "call ToShop 1", "call Close");
+			Play.Run (null, "call ToShop 1", "call Close");
 			string own = Path.Combine (Path.GetTempPath (), "trivia-test-" + Guid.NewGuid ().ToString ("N"));
 			Directory.CreateDirectory (own);
 			GameServer.GameServer server = new GameServer.GameServer (8765, own, GameServer.GameServer.DefaultReplies) { Log = TextWriter.Null };
@@ -145,7 +108,6 @@ namespace Tests
 			int bought = -1;
 			server.Start ();
 			SoomlaStore.TestPays = true;
-			Engine.SceneBuilt = ShopScene;
 			try {
 				Helpers.LowWealth ("diamond", (t, b) => { tab = t; bought = b; });
 				Engine.RunUntilIdle ();
@@ -161,7 +123,6 @@ namespace Tests
 			} finally {
 				server.Stop ();
 				SoomlaStore.TestPays = false;
-				Engine.SceneBuilt = null;
 			}
 			Assert.Contains (server.Requests, r => r.api == "ap_set_bank_buy" && r.prms["i"] == "pl-1-7f3a9c" && r.prms["t"] == "test-101");
 			Assert.Contains ("Home/diamonds  \"65\"", screen);
@@ -178,7 +139,7 @@ namespace Tests
 		public void ShopVideoPastItsLimitAsksBeforeTheVideo (string from, string to, string item, string key, string num)
 		{
 			string init = DefaultReply ("ap_get_init_data").Replace (from, to);
-			string[] s = Screens (Run (ShopScene, R ("ap_get_init_data", init), "call ToShop " + item[0], "click " + Item + item, "call Confirm"));
+			string[] s = Screens (Play.Run (R ("ap_get_init_data", init), "call ToShop " + item[0], "click " + Item + item, "call Confirm"));
 			Assert.True (Says (s[2], L ("shop", key).Replace ("{num}", num)));
 			Assert.True (Says (s[3], L ("shop", "msg_skipped_video")));
 		}
@@ -186,7 +147,7 @@ namespace Tests
 		[Fact]
 		public void PrizeShowsTheCampCachesItAndListsItsWinners ()
 		{
-			string o = Run (ListScenes, null, "call ToPage Prize", "call Ranking", "click MenuHandler/homeButton", "call ToPage Prize",
+			string o = Play.Run (null, "call ToPage Prize", "call Ranking", "click MenuHandler/homeButton", "call ToPage Prize",
 				"call Winners", "click PrizeWinners/mainTable/mainRowPref(Clone)[1]");
 			string[] s = Screens (o);
 			Assert.Equal (1, Count (o, "API ap_get_prize_info"));
@@ -208,7 +169,7 @@ namespace Tests
 		[InlineData ("\"winners\":[", "\"winners\":[],\"old\":[", "msg_no_winners")]
 		public void PrizeWinnersSaysWhenThereAreNone (string from, string to, string key)
 		{
-			string o = Run (ListScenes, R ("ap_get_prize_info", DefaultReply ("ap_get_prize_info").Replace (from, to)), "call ToPage Prize", "call Winners");
+			string o = Play.Run (R ("ap_get_prize_info", DefaultReply ("ap_get_prize_info").Replace (from, to)), "call ToPage Prize", "call Winners");
 			Assert.True (Says (Screens (o)[2], L ("prize", key)));
 			Assert.DoesNotContain ("== PrizeWinners", o);
 		}
@@ -255,8 +216,8 @@ namespace Tests
 		{
 			string qs = string.Join (",", Enumerable.Range (1, 8).Select (i =>
 				"{\"question_id\":" + i + ",\"question_cat\":{\"cat_id\":5,\"cat_title\":\"تاریخ\"},\"question_status\":" + (i % 2) + "}"));
-			string o = Run (ListScenes, R ("ap_get_user_questions", "{\"er\":0,\"txt\":\"\",\"accepted\":4,\"prize\":2000,\"each_prize\":500,\"questions\":[" + qs + "]}"),
-				"call ToPage Questions", "click Questions/pag/pag/2");
+			string o = Play.Run (R ("ap_get_user_questions", "{\"er\":0,\"txt\":\"\",\"accepted\":4,\"prize\":2000,\"each_prize\":500,\"questions\":[" + qs + "]}"),
+				"call ToPage Questions", "click Questions/Footer/pag/2");
 			string[] s = Screens (o);
 			string row = "Questions/list/tablePref(Clone)/rowPref(Clone)";
 			Assert.Contains ("Questions/countNum  \"4\"", s[1]);
@@ -265,11 +226,11 @@ namespace Tests
 			Assert.Contains (row + "[1]/Child1  \"" + Helpers.Lang ("suggest", "pending") + "\"", s[1]);
 			Assert.Contains (row + "[4]/Child3  \"5\"", s[1]);
 			Assert.DoesNotContain (row + "[5]", s[1]);
-			Assert.Contains ("Questions/pag/pag/1  [button off]", s[1]);
+			Assert.Contains ("Questions/Footer/pag/1  [button off]", s[1]);
 			Assert.Contains (row + "[2]/Child3  \"8\"", s[2]);
 			Assert.Contains (row + "/Child3  \"6\"", s[2]);
 			Assert.DoesNotContain (row + "/Child3  \"1\"", s[2]);
-			Assert.Contains ("Questions/pag/pag/2  [button off]", s[2]);
+			Assert.Contains ("Questions/Footer/pag/2  [button off]", s[2]);
 		}
 
 		// Tapped in the phone's tray: each opens its window, once per notification.

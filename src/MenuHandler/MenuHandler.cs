@@ -193,11 +193,6 @@ namespace MenuHandler
 			Helpers.menuHandler = this;
 			// The first scene holds the data manager; its Start reads the stored account before the first reply.
 			DataManager.Instance.enabled = true;
-			// Templates and the menu stay hidden until used; the menu shows once the init data is in.
-			foreach (GameObject go in new GameObject[] { dom.topMenu, dom.wealthBar.gameObject, dom.inlineNote.gameObject, dom.notePref,
-				dom.notesPop, dom.switchPop, dom.contactPop, dom.contactSubjectPop, dom.aboutPop, dom.missionPop }) {
-				go.SetActive (false);
-			}
 		}
 
 		void Start ()

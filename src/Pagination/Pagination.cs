@@ -25,9 +25,6 @@ namespace Pagination
 
         void Start()
         {
-            // The template must be child 1; copy i goes to sibling index i, so page i stays child
-            // i.
-            dom.page = transform.GetChild(1).gameObject;
             dom.next = transform.Find("Next").GetComponent<Button>();
             dom.prev = transform.Find("Prev").GetComponent<Button>();
 
@@ -116,6 +113,10 @@ namespace Pagination
 
         void CreatePages()
         {
+            // The template must be child 1; copy i goes to sibling index i, so page i stays child
+            // i.
+            dom.page = transform.GetChild(1).gameObject;
+
             data.totalPages = (int)Mathf.Ceil((float)itemsCount / (float)itemsPerPage);
 
             for (int i = 1; i <= data.totalPages; i++)

@@ -9,13 +9,13 @@ namespace PrizeWinners {
 		[Header("Main Winners")]
 		public Text mainTitle;
 		public Transform mainTable;
-		public Text[] mainHeaders = new Text[2];
+		public Text[] mainHeaders;
 		public GameObject mainRowPref;
 		
 		[Header("Other Winners")]
 		public Text otherTitle;
 		public Transform otherTable;
-		public Text[] otherHeaders = new Text[2];
+		public Text[] otherHeaders;
 		public GameObject otherRowPref;
 	}
 	

@@ -25,7 +25,7 @@ namespace Shop {
 		[HideInInspector]
 		public Dictionary<int, Button> tabs = new Dictionary<int, Button>();
 
-		public Transform[] contents = new Transform[4];
+		public Transform[] contents;
 		[Header("Contents")]
 		[HideInInspector]
 		public Dictionary<int, CanvasGroup> conts = new Dictionary<int, CanvasGroup>();

@@ -26,8 +26,6 @@ namespace UnityEngine
 		internal static bool mouse, nextMouse;
 
 		public static bool quitRequested;
-		/// <summary>Host hook: gets each scene's root when it is built, before Start, to lay out what the scene file holds.</summary>
-		public static Action<GameObject> SceneBuilt;
 
 		/// <summary>The scenes that hold objects: DontDestroyOnLoad first, then the loaded scenes in load order.</summary>
 		public static IEnumerable<Scene> Scenes
@@ -79,6 +77,28 @@ namespace UnityEngine
 			// Destroys from between frames (a Player command, Unity's input of the last frame) end before the loads, as in Unity.
 			foreach (Object o in dying.ToList()) { dying.Remove(o); DestroyNow(o); }
 			foreach (var l in loads.ToList()) { loads.Remove(l); Guard(() => Build(l.name, l.mode)); }
+			Starts();
+			foreach (MonoBehaviour b in behaviours.ToList())
+				if (b.started && b.on && b.Live) Call(b, "Update");
+			foreach (Coroutine c in coroutines.ToList())
+				if (!c.done && c.Ready()) c.Step();
+			foreach (Action a in animEvents.ToList()) { animEvents.Remove(a); Guard(a); }
+			// A coroutine waiting for the end of the frame resumes after the Starts of the behaviours enabled before it.
+			if (coroutines.Any(c => !c.done && c.endOfFrame)) Starts();
+			foreach (Coroutine c in coroutines.ToList())
+				if (!c.done && c.endOfFrame) { c.endOfFrame = false; c.Step(); }
+			for (int i = 0; i < 10 && dying.Count > 0; i++)
+			{
+				List<Object> now = dying.ToList();
+				dying.Clear();
+				foreach (Object o in now) DestroyNow(o);
+			}
+			coroutines.RemoveAll(c => c.done);
+			keys.Clear(); mouse = false;
+		}
+
+		static void Starts()
+		{
 			for (int pass = 0; pass < 10; pass++)
 			{
 				List<MonoBehaviour> due = behaviours.Where(b => !b.started && b.on && b.Live).ToList();
@@ -90,21 +110,6 @@ namespace UnityEngine
 						if (Call(b, "Start") is IEnumerator e) b.StartCoroutine(e);
 					}
 			}
-			foreach (MonoBehaviour b in behaviours.ToList())
-				if (b.started && b.on && b.Live) Call(b, "Update");
-			foreach (Coroutine c in coroutines.ToList())
-				if (!c.done && c.Ready()) c.Step();
-			foreach (Action a in animEvents.ToList()) { animEvents.Remove(a); Guard(a); }
-			foreach (Coroutine c in coroutines.ToList())
-				if (!c.done && c.endOfFrame) { c.endOfFrame = false; c.Step(); }
-			for (int i = 0; i < 10 && dying.Count > 0; i++)
-			{
-				List<Object> now = dying.ToList();
-				dying.Clear();
-				foreach (Object o in now) DestroyNow(o);
-			}
-			coroutines.RemoveAll(c => c.done);
-			keys.Clear(); mouse = false;
 		}
 
 		internal static void Guard(Action a)
@@ -221,7 +226,6 @@ namespace UnityEngine
 			GameObject root = new GameObject(name) { open = true, sceneData = sd };
 			if (t == null) Debug.LogError("Scene '" + name + "': no script named " + name);
 			else root.AddComponent(t);
-			SceneBuilt?.Invoke(root);
 		}
 	}
 

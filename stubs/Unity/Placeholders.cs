@@ -60,7 +60,12 @@ namespace UnityEngine
 		internal static void Fill(Component c)
 		{
 			filling.Push(c);
-			try { FillFields(c, c.GetType(), c.go, 0); }
+			try
+			{
+				FillFields(c, c.GetType(), c.go, 0);
+				if (Scenes.Lengths(c)) FillFields(c, c.GetType(), c.go, 0);
+				Scenes.Built(c);
+			}
 			finally { filling.Pop(); }
 			AnimEvents.Built(c);
 		}
