@@ -190,15 +190,15 @@ namespace Tests
 			string output = Play.Run (null, "call ToPage Inbox", "click " + Row, "type Inbox/input ممنون", "call Reply", "call Close",
 				"click " + Row, "call Delete", "call Confirm", "click " + Row + "[1]", "back", "call TabClick 2");
 			string[] s = Screens (output);
-			Assert.Contains (Line ("Inbox/tabObjs[0]/Child0/Child0", "1"), s[1]);
-			Assert.Contains (Line ("Inbox/tabObjs[3]/Child1", Fa ("پشتیبانی")), s[1]);
-			Assert.Contains (Line (Row + "/Child0", "1402/08/23"), s[1]);
-			Assert.Contains (Line (Row + "[1]/Child1", Fa ("بازی دوستانه")), s[1]);
-			Assert.Contains (Line (Row + "[9]/Child1", "---"), s[1]);
+			Assert.Contains (Line ("Inbox/Tabs/Tab 0/Child0/Child0", "1"), s[1]);
+			Assert.Contains (Line ("Inbox/Tabs/Tab 3/Child1", Fa ("پشتیبانی")), s[1]);
+			Assert.Contains (Line (Row + "/Date", "1402/08/23"), s[1]);
+			Assert.Contains (Line (Row + "[1]/Subject", Fa ("بازی دوستانه")), s[1]);
+			Assert.Contains (Line (Row + "[9]/Subject", "---"), s[1]);
 			Assert.Contains (Line ("MenuHandler/msgCount/msgCount/msgCount", "2"), s[1]);
 			Assert.Contains ("API ap_get_message {api_key=a1b2c3d4e5f6, mid=9001}", s[1]);
 			Assert.Contains (Line ("MenuHandler/msgCount/msgCount/msgCount", "1"), s[2]);
-			Assert.DoesNotContain ("tabObjs[0]/Child0/Child0", s[2]);
+			Assert.DoesNotContain ("Tab 0/Child0/Child0", s[2]);
 			Assert.Contains (Line ("Inbox/detMsgCont/detMsgCont/detMsgCont/detRigthMsg(Clone)/Title/Name", Fa ("منصور")), s[2]);
 			Assert.Contains ("API ap_set_reply {api_key=a1b2c3d4e5f6, mid=9001, txt=ممنون}", s[3]);
 			Assert.Contains ("API ap_delete_message {api_key=a1b2c3d4e5f6, mid=9001}", s[7]);
@@ -208,7 +208,7 @@ namespace Tests
 			Assert.DoesNotContain ("detLeftMsg(Clone)", s[10]);
 			Assert.Contains ("== Inbox", s[10]);
 			Assert.Contains ("API ap_get_user_inbox {api_key=a1b2c3d4e5f6, limit=10, selected=2}", s[10]);
-			Assert.Contains ("Inbox/tabObjs[2]  [button off]", s[11]);
+			Assert.Contains ("Inbox/Tabs/Tab 2  [button off]", s[11]);
 		}
 
 		[Fact]

@@ -16,7 +16,7 @@ namespace Cards
     [HideInInspector] public RectTransform selectedCard;
 
     [Header("Chosen Cards")]
-    public GameObject[] chosenCards = new GameObject[3];
+    public GameObject[] chosenCards;
 
     [Header("All Cards")]
     public Transform selected;

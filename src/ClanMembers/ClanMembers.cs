@@ -13,9 +13,9 @@ namespace ClanMembers {
 
 		[Header("List")]
 		public GameObject header = null;
-		public Text[] headers = new Text[4];
+		public Text[] headers = null;
 		public GameObject adminHeader = null;
-		public Text[] adminHeaders = new Text[4];
+		public Text[] adminHeaders = null;
 		public Image inWarCountBg = null;
 		public Outline inWarCountBr = null;
 		public Text inWarCountText = null;

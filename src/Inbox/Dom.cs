@@ -9,7 +9,7 @@ namespace Inbox {
 		/* Table. */
 
 		// Tab buttons.
-		public GameObject[] tabObjs = new GameObject[4];
+		public GameObject[] tabObjs;
 
 		// Tab sprites.
 		public Sprite activeTabSprite;
@@ -19,7 +19,7 @@ namespace Inbox {
 		public RectTransform wrapper;
 
 		// Table headers.
-		public Text[] tableHeaders = new Text[3];
+		public Text[] tableHeaders;
 
 		// Table holder.
 		public Transform tableHolder;

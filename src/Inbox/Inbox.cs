@@ -132,7 +132,7 @@ namespace Inbox
 				GameObject countObj = tabObj.transform.GetChild (0).gameObject;
 				// Tab objects must be named "Tab <section id>"; any other name makes Convert
 				// throw.
-				int tabId = Convert.ToInt32 (System.Text.RegularExpressions.Regex.Match (tabObj.name, "\\d+").Value);
+				int tabId = Convert.ToInt32 (tabObj.name.Replace ("Tab ", string.Empty));
 				// Throws if the server leaves a section out of unread_messages.
 				int unreadCount = data.main.unread_messages [tabId.ToString ()];
 
@@ -242,7 +242,6 @@ namespace Inbox
 		private GameObject MsgRowDom (GameObject rowGroup, Message msg = null)
 		{
 			GameObject row = Instantiate (dom.rowPrefab, rowGroup.transform, false);
-			for (int t = 0; t < 3; t++) row.transform.GetChild (t).GetComponent<Text> ();
 			Text[] texts = row.GetComponentsInChildren<Text> ();
 
 			if (msg == null) {

@@ -16,7 +16,7 @@ namespace MenuHandler
 		public Text text;
 		public RawImage icon;
 		public Button button;
-		public Texture[] typeIcons = new Texture[4];
+		public Texture[] typeIcons;
 	}
 
 	public class InlineNotification : MonoBehaviour
