@@ -90,7 +90,7 @@ namespace Tests
 			string pm = "Popup/content/content/pmPopup(Clone)/";
 			string output = Play.Run (null, "call ToMyProfile 102",
 				"call SendPM", "call Confirm", "call Close", "type " + pm + "Title سلام", "type " + pm + "Body خوبی؟", "call Confirm", "call Close",
-				"call Report", "click Popup/content/content/reportPop(Clone)/Subject/Input", "toggle Popup/content/content/reportSubjectPop(Clone)/2", "call Confirm", "call Close",
+				"call Report", "click Popup/content/content/reportPop(Clone)/Subject/Input", "toggle Popup/content/content/reportSubjectPop(Clone)/2", "type Popup/content/content/reportPop(Clone)/Body/Input بد", "call Confirm", "call Close",
 				"call DonateLife", "call Confirm", "call Close", "call ToggleBlock", "call Confirm", "call ToggleFriendship", "call Confirm",
 				"call ToggleFriendship", "call Close", "click Profile/result/result(Clone)");
 			string[] s = Screens (output);
@@ -102,15 +102,15 @@ namespace Tests
 			Assert.Contains (Fa ("عنوان"), Top (s[3]));
 			Assert.DoesNotContain ("ap_send_message", string.Concat (s.Take (6)));
 			Assert.Contains ("API ap_send_message {api_key=a1b2c3d4e5f6, to_id=102, subject=سلام, body=خوبی؟}", output);
-			Assert.Contains ("API ap_set_abuse {api_key=a1b2c3d4e5f6, uid=102, type=2, comment=}", output);
+			Assert.Contains ("API ap_set_abuse {api_key=a1b2c3d4e5f6, uid=102, type=2, comment=بد}", output);
 			Assert.Contains ("API ap_set_life_donation {api_key=a1b2c3d4e5f6, uid=102}", output);
 			Assert.Contains ("API ap_set_block {api_key=a1b2c3d4e5f6, uid=102}", output);
-			Assert.Contains ("Profile/challenge  [button off]", s[19]);
+			Assert.Contains ("Profile/challenge  [button off]", s[20]);
 			Assert.Contains ("API ap_cancel_friendship {api_key=a1b2c3d4e5f6, uid=102}", output);
 			Assert.Contains ("API ap_set_friendship {api_key=a1b2c3d4e5f6, uid=102}", output);
-			Assert.Contains (Fa ("دوستی"), Top (s[21]));
+			Assert.Contains (Fa ("دوستی"), Top (s[22]));
 			Assert.Contains ("API ap_get_game {api_key=a1b2c3d4e5f6, gid=16}", output);
-			Assert.Contains ("== Result", s[23]);
+			Assert.Contains ("== Result", s[24]);
 		}
 
 		[Fact]
@@ -165,13 +165,13 @@ namespace Tests
 		public void SearchUserByNameAndCodeOpensTheProfile ()
 		{
 			string go = "click " + Search + "Keyword/Input/Search";
-			string output = Play.Run (null, "call ToPage SearchUser", go, "type " + Search + "InputField سارا", go,
-				"click " + Search + "Type/Code", "type " + Search + "InputField 3001", go, "click " + Search + "List/TBody/content/rowPref(Clone)[1]");
+			string output = Play.Run (null, "call ToPage SearchUser", go, "type " + Search + "Keyword/Input سارا", go,
+				"click " + Search + "Type/Code", "type " + Search + "Keyword/Input 3001", go, "click " + Search + "List/TBody/Viewport/Content/rowPref(Clone)[1]");
 			string[] s = Screens (output);
 			Assert.DoesNotContain ("ap_search_users", string.Concat (s.Take (3)));
 			Assert.Contains ("API ap_search_users {api_key=a1b2c3d4e5f6, st=1, sv=سارا}", s[3]);
-			Assert.Contains (Line (Search + "List/TBody/content/rowPref(Clone)[1]/Child2", Fa ("مریم")), s[4]);
-			Assert.Contains (Line (Search + "List/TBody/content/rowPref(Clone)[1]/TD", "143"), s[4]);
+			Assert.Contains (Line (Search + "List/TBody/Viewport/Content/rowPref(Clone)[1]/Name", Fa ("مریم")), s[4]);
+			Assert.Contains (Line (Search + "List/TBody/Viewport/Content/rowPref(Clone)[1]/Crowns", "143"), s[4]);
 			Assert.Contains ("API ap_search_users {api_key=a1b2c3d4e5f6, st=2, sv=3001}", s[6]);
 			Assert.Contains ("rowPref(Clone)[2]", s[7]);
 			Assert.DoesNotContain ("rowPref(Clone)[3]", s[7]);
@@ -179,8 +179,8 @@ namespace Tests
 			Assert.Contains ("== Profile", s[8]);
 			Assert.DoesNotContain ("== SearchUser", s[8]);
 
-			Play.Run (R ("ap_search_users", "{\"er\":0,\"txt\":\"\",\"users\":[]}"), "call ToPage SearchUser", go, "type " + Search + "InputField zz", go);
-			Assert.True (PlayerScreen.FindPath (Search + "Error").activeSelf);
+			output = Play.Run (R ("ap_search_users", "{\"er\":0,\"txt\":\"\",\"users\":[]}"), "call ToPage SearchUser", go, "type " + Search + "Keyword/Input zz", go);
+			Assert.Contains (Line (Search + "Error", Fa ("بازیکنی پیدا نشد.")), Play.Screen (output));
 			Assert.False (PlayerScreen.FindPath (Search + "List").activeInHierarchy);
 		}
 
@@ -258,7 +258,8 @@ namespace Tests
 		{
 			string output = Play.Run (null, "call ToPage Settings", "click Settings/tabs/Security", "click Settings/tabs/Personal",
 				"type Settings/nameInput", "call ChangeValueFromInput first_name", "call Submit", "call Close", "call Reset",
-				"call ProvincesPopup", "toggle Popup/content/content/provincesPopup(Clone)/Child0(Clone)[4]",
+				"call ProvincesPopup", "toggle Popup/content/content/provincesPopup(Clone)/Item(Clone)[4]", "call SexPopup", "toggle Popup/content/content/sexPopup(Clone)/2",
+				"call PMPopup", "toggle Popup/content/content/pmPopup(Clone)/0",
 				"toggle Settings/soundToggle", "call ChangeValueFromToggle snd", "call Submit");
 			string[] s = Screens (output);
 			Assert.Contains ("API ap_get_full_user", s[0]);
@@ -271,8 +272,8 @@ namespace Tests
 			Assert.Contains ("Settings/nameInput/nameInput  [input] \"منصور\"", s[8]);
 			Assert.Contains (Line ("Settings/provinceValue", Fa ("اصفهان")), s[10]);
 			Assert.Equal (1, output.Split ("API ap_set_settings").Length - 1);
-			Assert.Contains ("API ap_set_settings {api_key=a1b2c3d4e5f6, prm={\"first_name\":\"منصور\",\"province\":\"اصفهان\",\"sex\":1,\"email\":\"mansoor@example.com\",\"pm\":3,\"password\":\"k7x29q\",\"fr\":1,\"snd\":0,\"msc\":1,\"inviter\":\"\"}}", s[12]);
-			Assert.Contains (Fa ("ذخیره"), Top (s[13]));
+			Assert.Contains ("API ap_set_settings {api_key=a1b2c3d4e5f6, prm={\"first_name\":\"منصور\",\"province\":\"اصفهان\",\"sex\":2,\"email\":\"mansoor@example.com\",\"pm\":0,\"password\":\"k7x29q\",\"fr\":1,\"snd\":0,\"msc\":1,\"inviter\":\"\"}}", s[16]);
+			Assert.Contains (Fa ("ذخیره"), Top (s[17]));
 		}
 
 		[Theory]

@@ -503,7 +503,6 @@ namespace Profile {
 			if (!data.reportSubPopReady) {
 
 				GameObject item = dom.reportSubjectPop.transform.Find ("Item").gameObject;
-				item.GetComponent <Toggle> ().group = dom.reportSubjectPop.GetComponent <ToggleGroup> ();
 				for (int i = 1; i <= 3; i++) {
 
 					GameObject subj = Instantiate (item, dom.reportSubjectPop.transform, false) as GameObject;

@@ -65,7 +65,6 @@ namespace SearchUser {
 				// The search button confirms the popup instead of calling the search directly, so
 				// the request is sent from onConfirm.
 				cont.transform.Find("Keyword/Input/Search").GetComponent<Button>().onClick.AddListener(()=>{WindowManager.ConfirmPopup(cont.scene);});
-				cont.transform.Find("Type/Name").GetComponent<Button>(); cont.transform.Find("Type/Code").GetComponent<Button>();
 				Button[] tabs = cont.transform.Find("Type").GetComponentsInChildren<Button>();
 				foreach (Button b in tabs) {
 					// Copy the loop variable so each listener captures its own button.
@@ -156,7 +155,7 @@ namespace SearchUser {
 			StartCoroutine( ResizePop(cont) );
 		}
 		void EmptyList (GameObject cont) {
-			ScrollRect tbl = cont.transform.Find("List/TBody").GetComponent<ScrollRect>();
+			ScrollRect tbl = cont.GetComponentInChildren<ScrollRect>();
 			if(tbl!=null){
 				foreach(Transform ch in tbl.content.transform){Destroy(ch.gameObject);}
 				tbl.transform.parent.gameObject.SetActive(false);
@@ -174,7 +173,7 @@ namespace SearchUser {
 			LayoutElement tblE = cont.transform.Find("List/TBody").GetComponent<LayoutElement>();
 			tblE.preferredHeight = tdHeight;
 
-			Transform ct = tblE.GetComponent<ScrollRect>().content;
+			Transform ct = tblE.transform.Find("Viewport/Content");
 			foreach(UserData u in data.list){
 				Transform it = Instantiate(dom.rowPref,ct,false).transform;
 				Helpers.Avatar(it.Find("TD/Avatar").gameObject, u.photo);

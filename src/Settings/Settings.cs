@@ -19,7 +19,7 @@ namespace Settings {
 	public class Settings : GameScene {
 
 		[SerializeField]
-		private string activeTab = "personal";
+		private string activeTab = "";
 		[SerializeField]
 		private Dom dom = new Dom();
 		private List<string> readyPopups = new List<string>();
@@ -206,13 +206,12 @@ namespace Settings {
 		/// clickCB. Assigning clickCB earlier would be overwritten by the Tabs setup.
 		/// </summary>
 		IEnumerator InitTabs() {
-			foreach (var n in new[] {"Personal", "Security", "Invite"}) { dom.tabs.transform.Find (n).GetComponent<Button> (); dom.contents.transform.Find (n).GetComponent<ScrollRect> (); }
 			var tabs = dom.tabs.GetComponent<Generic.Tabs.Tabs> ();
 			tabs.activeTab = activeTab;
 			tabs.enabled = true;
 			// wait for other function to finish doing every thing
 			// so you can add your own button click functionality
-			yield return null;
+			yield return new WaitForEndOfFrame ();
 			tabs.clickCB = this.ActivateTab;
 
 			// set titles
@@ -303,7 +302,6 @@ namespace Settings {
 			} else {
 				// create
 				var pref = dom.provincesPopup.transform.GetChild (0).gameObject;
-				pref.GetComponent<Toggle> ().group = dom.provincesPopup.GetComponent<ToggleGroup> ();
 				foreach (var p in DataManager.provinces) {
 					var go = GameObject.Instantiate (pref);
 					go.transform.SetParent (dom.provincesPopup.transform, false);
