@@ -69,6 +69,8 @@ namespace Tests
 			Assert.Contains (Line (row + "/Stars/Text", "4,820"), s[1]);
 			Assert.Contains (Line (row + "[3]/Rank", "4"), s[1]);
 			Assert.Contains (pag + "1  [button off]", s[1]);
+			Assert.Contains (Line ("ClanList/input/Label", "..." + Play.Fa ("جستجو")), s[1]);
+			Assert.DoesNotContain ("noResultsText", s[1]);
 			Assert.DoesNotContain ("ClanList/createClan", s[1]);
 			Assert.Contains ("search=, limit=8, page=2}", output);
 			Assert.Contains (Line (row + "/Rank", "9"), s[2]);
@@ -85,20 +87,22 @@ namespace Tests
 			string output = Play.Run (R ("ap_get_init_data", NoClan ()),
 				"call ToPage ClanList", "call CreateClan", "click " + Pop + "/Avatar", "click " + Pop + "/4", "call Close", "call Close",
 				"call Confirm", "call Close", "type " + Pop + "/Name/Input ab", "call Confirm", "call Close",
-				"type " + Pop + "/Name/Input ستارگان شب", "call Confirm");
+				"type " + Pop + "/Name/Input ستارگان شب", "type " + Pop + "/Body/Input درباره ما", "type " + Pop + "/Pass/Input 77", "call Confirm");
 			string[] s = Screens (output);
 			Assert.Contains (Line ("ClanList/createClan", Play.Fa ("ساخت کلن")), s[1]);
-			Assert.Contains (Line ("ClanSettings/desc", Play.Fa ("ساخت کلن {price} سکه هزینه دارد.").Replace ("{price}", "20000")), s[2]);
+			Assert.Matches (Pop.Replace ("(", "\\(").Replace (")", "\\)") + "/Desc  \"[^\"]*20000", s[2]);
+			Assert.DoesNotContain (Pop + "/Members", s[2]);
+			Assert.DoesNotContain ("ClanSettings/", s[2]);
 			Assert.Contains (Line ("Popup/title", Play.Fa ("ساخت کلن تازه")), s[2]);
 			Assert.Contains (Play.Fa ("رایگان"), Top (s[4]));
 			Assert.Contains (Play.Fa ("وارد"), Top (s[7]));
 			Assert.Contains (Play.Fa ("دست‌کم"), Top (s[10]));
 			Assert.Contains ("3", Top (s[10]));
 			Assert.Contains ("API ap_create_clan {api_key=a1b2c3d4e5f6, title=ستارگان شب, avatar=", output);
-			Assert.Matches ("avatar=[123], pass=, desc=, flg=0}", output);
+			Assert.Matches ("avatar=[123], pass=77, desc=درباره ما, flg=0}", output);
 			Assert.Contains ("API ap_get_clan {api_key=a1b2c3d4e5f6, cid=31}", output);
-			Assert.Contains ("== Clan", s[13]);
-			Assert.DoesNotContain ("== Popup", s[13]);
+			Assert.Contains ("== Clan", s[15]);
+			Assert.DoesNotContain ("== Popup", s[15]);
 		}
 
 		[Fact]
@@ -106,25 +110,24 @@ namespace Tests
 		{
 			string m = "Popup/content/content/membersPop(Clone)/";
 			string output = Play.Run (null, "call ToPage Clan", "call Edit", "click " + Pop + "/Avatar", "click " + Pop + "/2",
-				"click " + Pop + "/Members/Input", "toggle " + m + "20", "toggle " + m + "30",
-				"call Confirm", "call Close", "type " + Pop + "/Name/Input شیرهای پارس", "call Confirm", "call Confirm");
+				"click " + Pop + "/Members/Input", "toggle " + m + "30", "call Confirm", "call Confirm");
 			string[] s = Screens (output);
-			Assert.Contains (Line ("ClanSettings/membersText", Play.Fa ("20 نفر")), s[2]);
+			Assert.Contains (Line (Pop + "/Members/Input/Output", Play.Fa ("20 نفر")), s[2]);
+			Assert.Contains (Pop + "/Name/Input  [input] \"شیرهای پارس\"", s[2]);
 			Assert.Contains (Line (m + "30/Label", Play.Fa ("30 نفر")), s[5]);
-			Assert.Contains (Line (Pop + "/Members/Input/Output", Play.Fa ("30 نفر")), s[7]);
-			Assert.Contains (Play.Fa ("نام"), Top (s[8]));
-			string ask = Top (s[11]);
+			Assert.Contains (Line (Pop + "/Members/Input/Output", Play.Fa ("30 نفر")), s[6]);
+			Assert.DoesNotContain ("membersPop", s[6]);
+			string ask = Top (s[7]);
 			Assert.True (ask.IndexOf ("2000") > 0 && ask.IndexOf ("2000") < ask.IndexOf ("API ap_edit_clan"));
-			Assert.Contains ("API ap_edit_clan {api_key=a1b2c3d4e5f6, title=شیرهای پارس, avatar=2, pass=, desc=, flg=0, members=30}", output);
-			Assert.Contains ("== Clan", s[12]);
-			Assert.DoesNotContain ("== ClanSettings", s[12]);
+			Assert.Contains ("API ap_edit_clan {api_key=a1b2c3d4e5f6, title=شیرهای پارس, avatar=2, pass=, desc=کلن دوستانه برای علاقه‌مندان به اطلاعات عمومی. هر روز بازی کنید!, flg=0, members=30}", output);
+			Assert.Contains ("== Clan", s[8]);
+			Assert.DoesNotContain ("== ClanSettings", s[8]);
 		}
 
 		[Fact]
 		public void EditClanWithNothingChangedJustCloses ()
 		{
-			string output = Play.Run (R ("ap_get_clan", Clan (o => o["clan_description"] = "")),
-				"call ToPage Clan", "call Edit", "call Confirm", "call Close", "type " + Pop + "/Name/Input شیرهای پارس", "call Confirm");
+			string output = Play.Run (null, "call ToPage Clan", "call Edit", "call Confirm");
 			string last = Play.Screen (output);
 			Assert.DoesNotContain ("ap_edit_clan", output);
 			Assert.Contains ("== Clan", last);
@@ -172,6 +175,9 @@ namespace Tests
 			Assert.Contains (Play.Fa ("سارا") + " <color", s[1]);
 			Assert.DoesNotContain ("Clan/exitText", s[1]);
 			Assert.Contains (Line ("Popup/title", Play.Fa ("عضویت")), s[2]);
+			Assert.Contains (Pop.Replace ("content(Clone)", "passPop(Clone)") + "/Pass/Input  [input] \"\"", s[2]);
+			Assert.Contains (Pop.Replace ("content(Clone)", "passPop(Clone)") + "/Desc", s[2]);
+			Assert.DoesNotContain ("Clan/passPop", s[2]);
 			Assert.Contains (Play.Fa ("رمز"), Top (s[3]));
 			Assert.Contains ("API ap_set_clan_join {api_key=a1b2c3d4e5f6, cid=33, pass=1234}", output);
 			Assert.Contains ("API ap_get_clan {api_key=a1b2c3d4e5f6, cid=33}", output.Substring (output.IndexOf ("ap_set_clan_join")));

@@ -103,7 +103,7 @@ namespace Tests
 			Play.Run (null, "call ToShop 1", "call Close");
 			string own = Path.Combine (Path.GetTempPath (), "trivia-test-" + Guid.NewGuid ().ToString ("N"));
 			Directory.CreateDirectory (own);
-			GameServer.GameServer server = new GameServer.GameServer (8765, own, GameServer.GameServer.DefaultReplies) { Log = TextWriter.Null };
+			GameServer.GameServer server = new GameServer.GameServer (8766, own, GameServer.GameServer.DefaultReplies) { Log = TextWriter.Null };
 			string tab = null, screen;
 			int bought = -1;
 			server.Start ();

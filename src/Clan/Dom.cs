@@ -39,7 +39,7 @@ namespace Clan {
         /// <summary>
         /// Text fields for the member list. Their number is set in the inspector.
         /// </summary>
-        public Text[] members = new Text[4];
+        public Text[] members;
         [Header("Game")]
         public GameObject game;
         public GameObject noGame;
