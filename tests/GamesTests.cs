@@ -58,6 +58,7 @@ namespace Tests
 		public void Home_ShowsTheUserAndDonatesByDiamonds ()
 		{
 			string output = Play.Run (null, "call Tooltip charity", "call CharityPop", "click Popup/content/content/charityPop(Clone)/Diamond Button");
+			Assert.Contains (Line ("Popup/content/content/charityPop(Clone)/Donation/Num", "15"), output);
 			string home = output.Substring (0, output.IndexOf ("API ap_set_instant_charity_help", StringComparison.Ordinal));
 			Assert.Contains (Line ("Home/crowns", "120"), home);
 			Assert.Contains (Line ("Home/coins", "12,500"), home);
@@ -187,7 +188,8 @@ namespace Tests
 		[Fact]
 		public void Result_GameInProgress_MyTurnSurrenderAndPlay ()
 		{
-			string output = Play.Run (null, "call ToPage Games", "click Games/openGamesCont/prfOpenGamesRow(Clone)", "call Surrender", "call Confirm", "call PlayTurn");
+			string output = Play.Run (null, "call ToPage Games", "click Games/openGamesCont/prfOpenGamesRow(Clone)",
+				"click Result/roundsCont/normalRoundPref(Clone)/Left/2", "call Surrender", "call Confirm", "call PlayTurn");
 			string result = output.Substring (output.IndexOf ("== Result", StringComparison.Ordinal));
 			Assert.Contains (Line ("Result/homeName", Fa ("رضا")), result);
 			Assert.Contains (Line ("Result/awayName", Fa ("منصور")), result);
@@ -197,6 +199,7 @@ namespace Tests
 			Assert.Contains (Line ("Result/awayRounds", "1"), result);
 			Assert.Contains (Line ("Result/turnBtn/Text", Fa ("نوبت توست")), result);
 			Assert.Contains (Line ("Result/chatsNumTxt", "2"), result);
+			Assert.Contains (Fa ("اصفهان"), result.Split ('\n').First (l => l.StartsWith ("Tooltip/Text", StringComparison.Ordinal)));
 			Assert.Contains (Line ("Wizard/Text", Helpers.PersianWrap ("نوبت توست! اینجا بزن تا دور بعد را بازی کنی.", 40)), result);
 			Assert.Contains (Fa ("تسلیم"), result);
 			Assert.Contains ("API ap_set_surrender {api_key=a1b2c3d4e5f6, gid=5}", output);

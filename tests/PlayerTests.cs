@@ -16,7 +16,7 @@ namespace Tests
 		const string Cell = "Friends/list/pagePrefab(Clone)/rowPrefab(Clone)/cellPrefab(Clone)";
 		const string Search = "Popup/content/content/pop(Clone)/";
 		const string Row = "Inbox/tableHolder/rowGroupPrefab(Clone)/rowPrefab(Clone)";
-		const string Table = "Listing/listWrapper/tablePref(Clone)/row4Pref(Clone)";
+		const string Table = "Listing/list/listWrapper/tablePref(Clone)/row4Pref(Clone)";
 
 
 		static Dictionary<string, string> R (params string[] kv)
@@ -133,6 +133,7 @@ namespace Tests
 			Assert.Contains (Line ("Popup/content/content/content(Clone)/13/Price", "15"), s[2]);
 			Assert.Matches (@"content\(Clone\)/20/Timer/Text  ""4[78]:[0-5][0-9]:[0-5][0-9]""", s[2]);
 			Assert.Contains ("Popup/content/content/content(Clone)/2  [button]", s[2]);
+			Assert.DoesNotContain ("Avatar/content", s[2]);
 			Assert.DoesNotContain ("content(Clone)/7  [button]", s[2]);
 			Assert.Contains ("12,000", s[3].Substring (s[3].IndexOf ("Tooltip/Text", StringComparison.Ordinal)));
 			Assert.Contains ("2000", Top (s[4]));
@@ -236,7 +237,8 @@ namespace Tests
 			Assert.Contains (Line ("Listing/list/header4Pref(Clone)/TD 4", Fa ("تجربه")), s[1]);
 			Assert.Contains (Line (Table + "/TD 4", "98,000"), s[1]);
 			Assert.Contains (Line ("Listing/typeList", Fa ("تاج")), s[3]);
-			Assert.Contains (Line ("Listing/listWrapper/tablePref(Clone)/row3Pref(Clone)/TD 3", "143"), s[3]);
+			Assert.Contains (Line ("Listing/list/listWrapper/tablePref(Clone)/row3Pref(Clone)/TD 3", "143"), s[3]);
+			Assert.DoesNotContain ("header4Pref", s[3]);
 			Assert.Contains (Line ("Listing/provincesList/provincesList", Fa ("تهران")), s[5]);
 			Assert.DoesNotContain ("by_province", string.Concat (s.Take (6)));
 			Assert.Contains ("API ap_get_users_lists_by_province {api_key=a1b2c3d4e5f6, limit=100, province=اصفهان}", s[6]);

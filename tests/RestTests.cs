@@ -103,7 +103,7 @@ namespace Tests
 			Play.Run (null, "call ToShop 1", "call Close");
 			string own = Path.Combine (Path.GetTempPath (), "trivia-test-" + Guid.NewGuid ().ToString ("N"));
 			Directory.CreateDirectory (own);
-			GameServer.GameServer server = new GameServer.GameServer (8765, own, GameServer.GameServer.DefaultReplies) { Log = TextWriter.Null };
+			GameServer.GameServer server = new GameServer.GameServer (8768, own, GameServer.GameServer.DefaultReplies) { Log = TextWriter.Null };
 			string tab = null, screen;
 			int bought = -1;
 			server.Start ();
@@ -196,6 +196,7 @@ namespace Tests
 			string[] s = Screens (o);
 			Assert.Contains ("categoryOutput  \"" + Play.Fa ("تاریخ") + "\"", s[4]);
 			Assert.DoesNotContain ("== Popup", s[4]);
+			Assert.DoesNotContain ("AddQuestion/catsPop", s[4]);
 			Assert.Equal (1, Count (o, "API ap_set_question"));
 			Assert.Contains ("API ap_set_question {" + Key + ", cat=5, txt=پایتخت صفویان؟, ans1=اصفهان, ans2=تبریز, ans3=قزوین, ans4=شیراز}", o);
 			Assert.True (Says (s[11], L ("suggest", "msg_success")));

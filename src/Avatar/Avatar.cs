@@ -122,7 +122,6 @@ namespace Avatar
         }
         else
         {
-          item.GetComponent<Button>();
           // قیمت
           if (avatar.price > 0)
           {
@@ -151,7 +150,7 @@ namespace Avatar
           if (avatar.end > 0)
           {
             item.GetComponent<Outline>().effectColor = eventColor;
-            item.transform.Find("Timer").GetComponent<Outline>().gameObject.SetActive(true);
+            item.transform.Find("Timer").gameObject.SetActive(true);
             // The remaining time is stored as text so that onInit can read it back to start the
             // countdown.
             item.transform.Find("Timer/Text").GetComponent<Text>().text = avatar.end.ToString();
