@@ -59,7 +59,7 @@ namespace Home
         public Text clansList;
         //Charity Texts
         [Header("Charity")]
-        public Text[] charity = new Text[3];
+        public Text[] charity = new Text[4];
     }
 
     /// <summary>
