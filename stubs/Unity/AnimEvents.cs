@@ -1,5 +1,5 @@
 // Stands in for the game's animation clips: which animation events a played state sends, and the event receivers a scene holds.
-// The only place in the stand-in that knows game classes (by name).
+// Beside Scenes, the only place in the stand-in that knows game classes (by name).
 using System;
 using System.Linq;
 using System.Reflection;
