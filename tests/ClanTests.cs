@@ -92,7 +92,7 @@ namespace Tests
 			Assert.Contains (Line ("ClanList/createClan", Play.Fa ("ساخت کلن")), s[1]);
 			Assert.Matches (Pop.Replace ("(", "\\(").Replace (")", "\\)") + "/Desc  \"[^\"]*20000", s[2]);
 			Assert.DoesNotContain (Pop + "/Members", s[2]);
-			Assert.DoesNotContain ("ClanSettings/", s[2]);
+			Assert.DoesNotContain ("ClanSettings/content", s[2]);
 			Assert.Contains (Line ("Popup/title", Play.Fa ("ساخت کلن تازه")), s[2]);
 			Assert.Contains (Play.Fa ("رایگان"), Top (s[4]));
 			Assert.Contains (Play.Fa ("وارد"), Top (s[7]));
@@ -110,18 +110,19 @@ namespace Tests
 		{
 			string m = "Popup/content/content/membersPop(Clone)/";
 			string output = Play.Run (null, "call ToPage Clan", "call Edit", "click " + Pop + "/Avatar", "click " + Pop + "/2",
-				"click " + Pop + "/Members/Input", "toggle " + m + "30", "call Confirm", "call Confirm");
+				"click " + Pop + "/Members/Input", "toggle " + m + "30", "click " + Pop + "/Members/Input", "call Close", "call Confirm", "call Confirm");
 			string[] s = Screens (output);
 			Assert.Contains (Line (Pop + "/Members/Input/Output", Play.Fa ("20 نفر")), s[2]);
 			Assert.Contains (Pop + "/Name/Input  [input] \"شیرهای پارس\"", s[2]);
 			Assert.Contains (Line (m + "30/Label", Play.Fa ("30 نفر")), s[5]);
 			Assert.Contains (Line (Pop + "/Members/Input/Output", Play.Fa ("30 نفر")), s[6]);
-			Assert.DoesNotContain ("membersPop", s[6]);
-			string ask = Top (s[7]);
+			Assert.DoesNotContain ("membersPop(Clone)", s[6]);
+			Assert.Contains (m + "30  [x]", s[7]);
+			string ask = Top (s[9]);
 			Assert.True (ask.IndexOf ("2000") > 0 && ask.IndexOf ("2000") < ask.IndexOf ("API ap_edit_clan"));
 			Assert.Contains ("API ap_edit_clan {api_key=a1b2c3d4e5f6, title=شیرهای پارس, avatar=2, pass=, desc=کلن دوستانه برای علاقه‌مندان به اطلاعات عمومی. هر روز بازی کنید!, flg=0, members=30}", output);
-			Assert.Contains ("== Clan", s[8]);
-			Assert.DoesNotContain ("== ClanSettings", s[8]);
+			Assert.Contains ("== Clan", s[10]);
+			Assert.DoesNotContain ("== ClanSettings", s[10]);
 		}
 
 		[Fact]

@@ -67,25 +67,25 @@ namespace ClanSettings
             dom.nameLabel.text = Helpers.Lang("clan","name",true);
             dom.aboutText.text = Helpers.Lang("clan","msg_enter_about_here",true);
             dom.passLabel.text = Helpers.Lang("clan","password",true);
-            dom.passDesc.text = Helpers.Lang("clan","msg_pass_desc");
+            dom.passDesc.text = Helpers.Lang("clan","msg_pass_desc",false);
             if (data.edit)
             {
                 dom.name.text = data.clan.clan_title;
                 dom.nameDesc.SetActive(true);
-                dom.nameDescText.text = Helpers.Lang("clan","msg_change_title_desc").Replace("{price}",data.clan.clan_chng_title_cost.ToString());
+                dom.nameDescText.text = Helpers.Lang("clan","msg_change_title_desc",false).Replace("{price}",data.clan.clan_chng_title_cost.ToString());
                 dom.about.text = data.clan.clan_description;
                 dom.members.SetActive(true);
                 data.memberLang = Helpers.Lang("clan","member",false);
                 dom.membersText.text = Helpers.Persian(data.maxUsers+" "+data.memberLang);
                 dom.membersLabel.text = Helpers.Lang("clan","max_members",true);
-                dom.membersDesc.text = Helpers.Lang("clan","msg_members_count_desc").Replace("{price}",data.clan.clan_chng_member_cost_pp.ToString());
+                dom.membersDesc.text = Helpers.Lang("clan","msg_members_count_desc",false).Replace("{price}",data.clan.clan_chng_member_cost_pp.ToString());
                 dom.pass.text = data.clan.clan_pass;
                 // The create-cost text is destroyed rather than hidden, because it never applies
                 // while editing.
                 Destroy(dom.desc.gameObject);
             }
             else
-                dom.desc.text = Helpers.Lang("clan","msg_create_clan_desc").Replace("{price}",data.createCost.ToString());
+                dom.desc.text = Helpers.Lang("clan","msg_create_clan_desc",false).Replace("{price}",data.createCost.ToString());
             // Only free, unlocked avatars are candidates for a random default. If none qualify,
             // Random.Range(0,0) returns 0 and indexing the empty list throws.
             if (data.avatar == string.Empty)

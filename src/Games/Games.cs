@@ -59,7 +59,7 @@ namespace Games
                 // Server call gamesList call
                 APIManager.CallAPI<GamesList>("ap_get_games_list", new Dictionary<string, object>(), (GeneralResult res, APIRetType ret) =>
                 {
-                    // Only a RESULT reply fills the lists; any other return type leaves the screen
+                    // Only a Success reply fills the lists; any other return type leaves the screen
                     // untouched and the loading overlay is not hidden here.
                     if (ret == APIRetType.Success)
                     {

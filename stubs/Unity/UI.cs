@@ -86,8 +86,9 @@ namespace UnityEngine.UI
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
 		public SubmitEvent onEndEdit = new SubmitEvent();
 		public Graphic placeholder;
+		public Text textComponent;
 		[SerializeField] string m_Text = "";
-		/// <summary>Setting a changed text fires onValueChanged.</summary>
+		/// <summary>Setting a changed text shows it in textComponent and fires onValueChanged.</summary>
 		public string text
 		{
 			get { return m_Text; }
@@ -96,6 +97,7 @@ namespace UnityEngine.UI
 				value = value ?? "";
 				if (m_Text == value) return;
 				m_Text = value;
+				if (textComponent != null) textComponent.text = value;
 				onValueChanged.Invoke(value);
 			}
 		}
