@@ -148,6 +148,19 @@ namespace Tests
 			Assert.DoesNotContain ("ap_set_avatar", output);
 		}
 
+		// A failed request shows the server's error and leaves no loader up.
+		[Theory]
+		[InlineData ("ap_get_full_user", "call ToPage Settings")]
+		[InlineData ("ap_get_avatars", "call ToPage Settings|call PickAvatar")]
+		[InlineData ("ap_set_avatar", "call ToPage Settings|call PickAvatar|click Popup/content/content/content(Clone)/2")]
+		public void SettingsAndAvatarShowAFailedRequest (string api, string commands)
+		{
+			string screen = Play.Screen (Play.Run (R (api, "{\"er\":1,\"txt\":\"خطا\"}"), commands.Split ('|')));
+			Assert.Contains (Line ("Popup/contentText", Fa ("خطا")), Top (screen));
+			Assert.DoesNotContain ("Loading/Text", screen);
+			Assert.NotEqual (true, PlayerScreen.FindPath ("Inline Loading")?.activeSelf);
+		}
+
 		[Fact]
 		public void BadgesShowTheirStateAndProgress ()
 		{
@@ -167,18 +180,20 @@ namespace Tests
 		{
 			string go = "click " + Search + "Keyword/Input/Search";
 			string output = Play.Run (null, "call ToPage SearchUser", go, "type " + Search + "Keyword/Input سارا", go,
-				"click " + Search + "Type/Code", "type " + Search + "Keyword/Input 3001", go, "click " + Search + "List/TBody/Viewport/Content/rowPref(Clone)[1]");
+				"click " + Search + "Type/Code", go, "type " + Search + "Keyword/Input 3001", go, "click " + Search + "List/TBody/Viewport/Content/rowPref(Clone)[1]");
 			string[] s = Screens (output);
 			Assert.DoesNotContain ("ap_search_users", string.Concat (s.Take (3)));
 			Assert.Contains ("API ap_search_users {api_key=a1b2c3d4e5f6, st=1, sv=سارا}", s[3]);
 			Assert.Contains (Line (Search + "List/TBody/Viewport/Content/rowPref(Clone)[1]/Name", Fa ("مریم")), s[4]);
 			Assert.Contains (Line (Search + "List/TBody/Viewport/Content/rowPref(Clone)[1]/Crowns", "143"), s[4]);
-			Assert.Contains ("API ap_search_users {api_key=a1b2c3d4e5f6, st=2, sv=3001}", s[6]);
-			Assert.Contains ("rowPref(Clone)[2]", s[7]);
-			Assert.DoesNotContain ("rowPref(Clone)[3]", s[7]);
-			Assert.Contains ("API ap_get_profile {api_key=a1b2c3d4e5f6, uid=104}", s[7]);
-			Assert.Contains ("== Profile", s[8]);
-			Assert.DoesNotContain ("== SearchUser", s[8]);
+			// The same keyword searched again by code is sent.
+			Assert.Contains ("API ap_search_users {api_key=a1b2c3d4e5f6, st=2, sv=سارا}", s[5]);
+			Assert.Contains ("API ap_search_users {api_key=a1b2c3d4e5f6, st=2, sv=3001}", s[7]);
+			Assert.Contains ("rowPref(Clone)[2]", s[8]);
+			Assert.DoesNotContain ("rowPref(Clone)[3]", s[8]);
+			Assert.Contains ("API ap_get_profile {api_key=a1b2c3d4e5f6, uid=104}", s[8]);
+			Assert.Contains ("== Profile", s[9]);
+			Assert.DoesNotContain ("== SearchUser", s[9]);
 
 			output = Play.Run (R ("ap_search_users", "{\"er\":0,\"txt\":\"\",\"users\":[]}"), "call ToPage SearchUser", go, "type " + Search + "Keyword/Input zz", go);
 			Assert.Contains (Line (Search + "Error", Fa ("بازیکنی پیدا نشد.")), Play.Screen (output));

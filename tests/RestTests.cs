@@ -131,6 +131,14 @@ namespace Tests
 			Assert.Equal (1, bought);
 		}
 
+		[Fact]
+		public void ShopMoneyPurchaseRefusedByTheServerIsShown ()
+		{
+			string screen = Play.Screen (Play.Run (R ("ap_set_shop_buy", "{\"er\":1,\"txt\":\"خطا\"}"), "call ToShop 1", "click " + Item + "1/rowPref(Clone)/121"));
+			Assert.Contains ("Popup/contentText  \"" + Helpers.Persian ("خطا") + "\"", screen);
+			Assert.False (PlayerScreen.FindPath ("Inline Loading").activeSelf);
+		}
+
 		[Theory]
 		[InlineData ("\"heart\":3", "\"heart\":0", "2/rowPref(Clone)[1]/vl", "msg_tapsell_no_more_lives", "3")]
 		[InlineData ("\"lives\":4", "\"lives\":5", "2/rowPref(Clone)[1]/vl", "msg_tapsell_max_life", "")]

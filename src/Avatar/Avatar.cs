@@ -80,9 +80,14 @@ namespace Avatar
             {
               data.list = (result as AvatarsList).avatars;
               InitPage();
-              // On a failed request the page is never built, so no popup appears.
-              Helpers.InlineLoading(false);
             }
+            // On a failed request the page is never built, so no popup appears; the server's
+            // error is shown instead.
+            else if (status == APIRetType.Error && result.txt != "")
+            {
+              Helpers.ShowMessage(result.txt, "error");
+            }
+            Helpers.InlineLoading(false);
           });
         }
       }
@@ -297,6 +302,11 @@ namespace Avatar
             }
             WindowManager.ClosePopup(popup.scene);
           }
+          else if (status == APIRetType.Error && result.txt != "")
+          {
+            Helpers.ShowMessage(result.txt, "error");
+          }
+          Helpers.InlineLoading(false);
         });
       }
       // این آواتار برای کلن انتخاب شود

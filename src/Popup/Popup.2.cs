@@ -443,8 +443,8 @@ namespace Popup {
 		/* ======== LISTENERS ========== */
 		
 		void Update(){
-			// Close the popin (If closable) if ESC key is pressed
-			if(closable && Input.GetKeyUp(KeyCode.Escape)){
+			// Close the popin (If closable and not already closing) if ESC key is pressed
+			if(closable && !data.closing && Input.GetKeyUp(KeyCode.Escape)){
 				Close();
 			}
 		}

@@ -76,8 +76,8 @@ namespace SearchUser {
 				Helpers.ClickSound();
 				InputField keywordInput = cont.GetComponentInChildren<InputField>();
 				string keyword = keywordInput.text.Trim();
-				// Repeating the last successful keyword sends no request; the keyword is stored
-				// only after data comes back, so a failed search can be retried.
+				// Repeating the last successful keyword of the same type sends no request; the
+				// keyword is stored only after data comes back, so a failed search can be retried.
 				if(keyword != string.Empty && keyword == data.keyword){
 					return false;
 				}else if(keyword == string.Empty){
@@ -130,9 +130,10 @@ namespace SearchUser {
 
 		/// <summary>
 		/// Marks the clicked tab as selected by disabling it and turns the previously disabled tab
-		/// grey again.
+		/// grey again; the last keyword is forgotten, so the same keyword searches the new type.
 		/// </summary>
 		void ChangeType (Button[] tabs, Button clk) {
+			data.keyword = string.Empty;
 			foreach(Button b in tabs){
 				if(!b.interactable){
 					b.interactable = true;

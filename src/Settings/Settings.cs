@@ -74,10 +74,16 @@ namespace Settings {
 					"ap_get_full_user",
 					new Dictionary<string, object>(),
 					delegate(GeneralResult res, APIRetType ret) {
-						// On failure InitPage never runs, so the page stays unpopulated.
+						// On failure InitPage never runs, so the page stays unpopulated; the loading
+						// is hidden and the server's error shown.
 						if(ret == APIRetType.Success) {
 							data = res as UserData;
 							InitPage ();
+						} else {
+							Helpers.HideLoading ();
+							if(res.txt != string.Empty) {
+								Helpers.ShowMessage (res.txt, "error");
+							}
 						}
 					}
 				);

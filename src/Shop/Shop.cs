@@ -64,7 +64,10 @@ namespace Shop
                         AfterData();
                     }
                     else
+                    {
+                        Helpers.InlineLoading(false);
                         WindowManager.CloseTopWindow();
+                    }
                 });
             }
         }
@@ -521,11 +524,13 @@ namespace Shop
             {
                 // The server's result is passed to Soomla as the purchase payload and returned in
                 // ItemBought as "i", linking the market receipt to this request. A failed call
-                // leaves the inline loading shown.
+                // is shown and hides the inline loading.
                 APIManager.CallAPI<SimpleResult>("ap_set_shop_buy", request, (res, ret) => 
                 {
                     if (ret == APIRetType.Success)
                         StoreInventory.BuyItem(code, (res as SimpleResult).result.ToString());
+                    else
+                        AfterBuy(res.txt != string.Empty ? res.txt : Helpers.Lang("shop", "msg_purchase_failed", false), "error");
                 });
             }
             else //coin or diamond
@@ -549,8 +554,8 @@ namespace Shop
                         else
                             AfterBuy(msg, "success");
                     }
-                    else if (res.txt != string.Empty)
-                        AfterBuy(res.txt, "error");
+                    else
+                        AfterBuy(res.txt != string.Empty ? res.txt : Helpers.Lang("shop", "msg_purchase_failed", false), "error");
                 });
             }
         }

@@ -19,10 +19,9 @@ namespace Generic.Tabs
         void Start()
         {
             TabsList();
-            // activeTab set in the Inspector must match a lowercased button name, or the lookup
-            // throws.
+            // activeTab set in the Inspector is lowercased to match the button names.
             if (activeTab != string.Empty)
-                ActivateTab(activeTab, true);
+                ActivateTab(activeTab.ToLower(), true);
         }
 
         void TabsList()
