@@ -171,6 +171,19 @@ namespace Tests
 			Assert.Contains ("== Result", Play.Screen (output));
 		}
 
+		// A request that the server refuses hides the loading screen and says why.
+		[Theory]
+		[InlineData ("ap_set_multiplayer_join", "call StartMultiplayerGame")]
+		[InlineData ("ap_get_games_list", "call ToPage Games")]
+		[InlineData ("ap_get_game", "call ToPage Games", "click Games/openGamesCont/prfOpenGamesRow(Clone)")]
+		[InlineData ("ap_set_surrender", "call ToPage Games", "click Games/openGamesCont/prfOpenGamesRow(Clone)", "call Surrender", "call Confirm")]
+		public void Home_Games_Result_ARefusedRequestHidesTheLoading (string api, params string[] commands)
+		{
+			string screen = Play.Screen (Play.Run (new Dictionary<string, string> { { api, "{\"er\":1,\"txt\":\"خطا\"}" } }, commands));
+			Assert.DoesNotContain ("Loading/Text", screen);
+			Assert.Contains (Line ("Popup/contentText", Fa ("خطا")), screen);
+		}
+
 		[Theory]
 		[InlineData (false)]
 		[InlineData (true)]
@@ -277,6 +290,15 @@ namespace Tests
 			Assert.Contains (Fa ("نوبت"), result.Split ('\n').First (l => l.StartsWith ("Popup/contentText", StringComparison.Ordinal)));
 			Assert.Equal (1, GameReplies.Count (GameReplies.After (output, "API ap_get_game"), "API ap_get_init_data"));
 			Assert.Contains ("== Home", Play.Screen (output));
+		}
+
+		[Fact]
+		public void Result_FirstRoundNotPlayedByBothLeavesTheBarsEmpty ()
+		{
+			Play.Run (new Dictionary<string, string> { { "ap_get_game", Play.Reply ("ap_get_game", j => ((JArray)j["rounds"]).RemoveAt (0)) } },
+				"call ToPage Games", "click Games/openGamesCont/prfOpenGamesRow(Clone)");
+			Assert.Equal (0f, GameReplies.Find ("Result/homeBar").GetComponent<RectTransform> ().rect.width);
+			Assert.Equal (0f, GameReplies.Find ("Result/awayBar").GetComponent<RectTransform> ().rect.width);
 		}
 
 		[Fact]

@@ -60,11 +60,16 @@ namespace Games
                 APIManager.CallAPI<GamesList>("ap_get_games_list", new Dictionary<string, object>(), (GeneralResult res, APIRetType ret) =>
                 {
                     // Only a Success reply fills the lists; any other return type leaves the screen
-                    // untouched and the loading overlay is not hidden here.
+                    // empty, hides the loading overlay and shows the server's message.
                     if (ret == APIRetType.Success)
                     {
                         data.result = res as GamesList;
                         AfterData();
+                    }
+                    else
+                    {
+                        Helpers.HideLoading();
+                        if (res.txt != string.Empty) Helpers.ShowMessage(res.txt);
                     }
                 });
             }

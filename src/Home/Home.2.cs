@@ -447,6 +447,11 @@ namespace Home {
 						} else {
 							WindowManager.LoadWindow("Result", new Dictionary<string, object> { { "game_id", data.gid } });
 						}
+					} else {
+						Helpers.HideLoading();
+						if (res.txt != string.Empty) {
+							Helpers.ShowMessage(res.txt);
+						}
 					}
 				});
 			});

@@ -84,6 +84,10 @@ namespace LangManager {
         /// Checks whether a page file exists for the current language
         /// </summary>
         public static bool PageExists(string pageName) {
+            // Loads first so langName is set before it is used in the path.
+            if (!Instance.loaded) {
+                Instance.Start();
+            }
             // pageName is lower-cased, so page files must use lower-case names.
             return Resources.Load("Languages/" + Instance.langName + "/page_" + pageName.ToLower()) != null;
         }

@@ -33,6 +33,10 @@ public class Result : GameScene {
 				if(ret == APIRetType.Success) {
 					data.game = res as GameData;
 					AfterData();
+				} else {
+					Helpers.HideSplash();
+					Helpers.HideLoading();
+					if(res.txt != string.Empty) Helpers.ShowMessage(res.txt);
 				}
 			});
 		}
@@ -180,7 +184,7 @@ public class Result : GameScene {
 			data.surr = !data.draw && data.game.game_status == 6;
 			// A non-surrender win where one side of the last round has no answers is shown as a
 			// timeout.
-			data.timeout = !data.surr && (data.round.round_host_answers.Count == 0 || data.round.round_guest_answers.Count == 0);
+			data.timeout = !data.draw && !data.surr && (data.round.round_host_answers.Count == 0 || data.round.round_guest_answers.Count == 0);
 			if(!data.draw) {
 				Color greenish = new Color(0f, 0.784f, 0f);
 				Color redish = new Color32(216, 0, 0, 255);
@@ -217,8 +221,8 @@ public class Result : GameScene {
 		// Each bar gets half of the mask width minus 15. For example, a mask of 415 gives
 		// (415-15)/2 = 200, and 3 correct out of 6 answered gives a bar of 100.
 		float barAvaW = (dom.barMask.rect.width-15) / 2;
-		dom.homeBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, data.game.host_corrects * barAvaW / data.totalHomeQs);
-		dom.awayBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, data.game.guest_corrects * barAvaW / data.totalAwayQs);
+		dom.homeBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, data.totalHomeQs > 0 ? data.game.host_corrects * barAvaW / data.totalHomeQs : 0);
+		dom.awayBar.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, data.totalAwayQs > 0 ? data.game.guest_corrects * barAvaW / data.totalAwayQs : 0);
 	}
 	void UpdateRounds () {
 		Color[] resColors = new Color[] {
@@ -547,6 +551,10 @@ public class Result : GameScene {
 						WindowManager.LoadWindow("Result", new Dictionary<string, object>() {
 							{"game_id", data.game.game_id}
 						});
+					else {
+						Helpers.HideLoading();
+						if(res.txt != string.Empty) Helpers.ShowMessage(res.txt);
+					}
 				});
 			});
 			return true;
