@@ -82,6 +82,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ClanListPagesNineClansAndItsArrowsStepOnePage ()
+		{
+			string pag = "ClanList/pagination/paginationPref(Clone)/", next = "click " + pag + "Next", prev = "click " + pag + "Prev";
+			string output = Play.Run (R ("ap_search_clan", Play.Reply ("ap_search_clan", o => o["total_clans"] = 9)), "call ToPage ClanList");
+			Assert.Contains (pag + "2  [button]", Play.Screen (output));
+			output = Play.Run (R ("ap_search_clan", Play.Reply ("ap_search_clan", o => o["total_clans"] = 56)),
+				"call ToPage ClanList", next, next, next, next, prev, prev, next);
+			string last = Play.Screen (output);
+			Assert.Contains (pag + "3  [button]", last);
+			Assert.Contains (pag + "4  [button off]", last);
+			Assert.Contains (pag + "5  [button]", last);
+		}
+
+		[Fact]
 		public void CreateClanFromTheListChecksTheNameAndCreates ()
 		{
 			string output = Play.Run (R ("ap_get_init_data", NoClan ()),
@@ -274,16 +288,21 @@ namespace Tests
 					list.Add (new JObject { ["id"] = 400 + i, ["first_name"] = "عضو" + i, ["war_in"] = 1, ["clan_role"] = 1 });
 				o["clan_members"] = 12;
 			});
-			string output = Play.Run (R ("ap_get_clan", many), "call ToPage Clan", "call Members", "click ClanMembers/pagination/paginationPref(Clone)/2", "call Tooltip in_war");
+			string output = Play.Run (R ("ap_get_clan", many), "call ToPage Clan", "call Members", "click ClanMembers/pagination/paginationPref(Clone)/2", "call Tooltip in_war",
+				"click " + Rows + "/Kick/Button", "call Confirm");
 			string[] s = Screens (output);
 			Assert.Contains (Line (Rows + "[7]/Name", Play.Fa ("عضو1")), s[2]);
 			Assert.Contains (Line (Rows + "/Name", Play.Fa ("عضو2")), s[3]);
 			Assert.DoesNotContain (Rows + "[4]/Name", s[3]);
 			Assert.Contains (Line ("ClanMembers/inWarCountText", "11/20"), s[3]);
 			Assert.Contains ("20", s[4].Substring (s[4].IndexOf ("Tooltip/Text")));
+			Assert.Contains ("paginationPref(Clone)/2  [button off]", s[6]);
 
-			output = Play.Run (R ("ap_clan_admin_toggle", "{\"er\":1,\"txt\":\"no\"}"), "call ToPage Clan", "call Members", "click " + Rows + "[2]/Admin/Checkbox");
-			Assert.Contains ("API ap_clan_admin_toggle", output);
+			output = Play.Run (R ("ap_clan_admin_toggle", "{\"er\":1,\"txt\":\"no\"}", "ap_clan_warin_toggle", "{\"er\":1,\"txt\":\"nowar\"}"),
+				"call ToPage Clan", "call Members", "click " + Rows + "[5]/Game/Checkbox", "call Close", "click " + Rows + "[2]/Admin/Checkbox");
+			s = Screens (output);
+			Assert.Contains (Line ("Popup/contentText", "nowar"), s[3]);
+			Assert.Contains (Line ("Popup/contentText", "no"), s[5]);
 			Assert.False (Player.PlayerScreen.FindPath ("Inline Loading").activeSelf);
 			Assert.False (Player.PlayerScreen.FindPath (Rows + "[2]/Admin/Checkbox").transform.GetChild (0).gameObject.activeSelf);
 		}

@@ -227,6 +227,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void InboxFailedCallsShowTheErrorAndFreeTheScreen ()
+		{
+			string output = Play.Run (R ("ap_set_reply", "{\"er\":1,\"txt\":\"r1\"}", "ap_delete_message", "{\"er\":1,\"txt\":\"d1\"}"),
+				"call ToPage Inbox", "click " + Row, "type Inbox/input ممنون", "call Reply", "call Close", "call Delete", "call Confirm");
+			string[] s = Screens (output);
+			Assert.Contains (Line ("Popup/contentText", "r1"), Top (s[4]));
+			Assert.Contains (Line ("Popup/contentText", "d1"), Top (s[7]));
+			Assert.False (PlayerScreen.FindPath ("Inline Loading").activeSelf);
+			output = Play.Run (R ("ap_get_message", "{\"er\":1,\"txt\":\"m1\"}"), "call ToPage Inbox", "click " + Row);
+			Assert.Contains (Line ("Popup/contentText", "m1"), Top (Play.Screen (output)));
+			Assert.False (PlayerScreen.FindPath ("Inline Loading").activeSelf);
+		}
+
+		[Fact]
 		public void ListingTypesProvincesAndPages ()
 		{
 			string types = "toggle Popup/content/content/typesPopup(Clone)/checkboxPref(Clone)";
@@ -253,6 +267,13 @@ namespace Tests
 			Assert.DoesNotContain ("\"p10\"", s[1]);
 			Assert.Contains (Line (Table + "/Name", "p10"), s[2]);
 			Assert.Contains (Line (Table + "/Rank", "11"), s[2]);
+
+			string prov = "toggle Popup/content/content/provincesPopup(Clone)/checkboxPref(Clone)[4]";
+			output = Play.Run (R ("ap_get_users_lists_by_province", Play.Reply ("ap_get_users_lists_by_province", o => o["result"] = rows)),
+				"call ToPage Listing", "call ProvincesPopup", prov, "click Listing/pagination/paginationPref(Clone)/2");
+			Assert.Contains (Line (Table + "[4]/Name", "p14"), Play.Screen (output));
+			output = Play.Run (R ("ap_get_users_lists_by_province", "{\"er\":1,\"txt\":\"noprov\"}"), "call ToPage Listing", "call ProvincesPopup", prov);
+			Assert.Contains (Line ("Popup/contentText", "noprov"), Top (Play.Screen (output)));
 		}
 
 		[Fact]

@@ -56,8 +56,8 @@ namespace ClanList {
 			// to 0 so it is treated the same way.
 			bool anim = data.prevPag > 0 || page > 1;
 			bool backward = data.prevPag > page;
-			// Without pagination one extra row is shown, so a total of perPage + 1 clans fits on a
-			// single page instead of splitting off one row.
+			// Without pagination the table is one row taller; the server sends at most perPage clans,
+			// so that row stays empty.
 			int listUsers = data.perPage + (data.hasPag ? 0 : 1);
 			if (!anim) {
 				// On a non-animated load the old table is removed right away, since no slide will
@@ -137,9 +137,9 @@ namespace ClanList {
 				Destroy(dom.prevPag);
 			}
 			int listUsers = data.list.total_clans;
-			// Pagination is only needed above perPage + 1 clans, matching the extra row in
-			// LoadList.
-			data.hasPag = listUsers > data.perPage + 1;
+			// Pagination is needed above perPage clans, since a page request returns at most
+			// perPage of them.
+			data.hasPag = listUsers > data.perPage;
 			if (!data.hasPag) {
 				return;
 			}

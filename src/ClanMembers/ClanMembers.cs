@@ -135,9 +135,9 @@ namespace ClanMembers {
 		private int Paginate () {
 			int listUsers = data.clan.clan_members_list.Length;
 			data.hasPag = listUsers > Data.perPage + 1;
-			// Keeps the page the user was on when the list is rebuilt after a kick, then clears
-			// prevPag so the rebuild is not animated.
-			int page = data.prevPag != 0 ? data.prevPag : 1;
+			// Keeps the page the user was on (the last one, if it is gone) when the list is rebuilt
+			// after a kick, then clears prevPag so the rebuild is not animated.
+			int page = data.prevPag != 0 ? Mathf.Min(data.prevPag, Mathf.CeilToInt((float)listUsers / Data.perPage)) : 1;
 			data.prevPag = 0;
 			if (dom.pag != null) {
 				Destroy(dom.pag);
@@ -290,6 +290,8 @@ namespace ClanMembers {
 						}
 						i++;
 					}
+				} else if (ret == APIRetType.Error && res.txt != string.Empty) {
+					Helpers.ShowMessage(res.txt, "error");
 				}
 				Helpers.InlineLoading(false);
 			});
@@ -313,6 +315,8 @@ namespace ClanMembers {
 					}
 					// The in-war counter depends on war_in, so recount after each change.
 					InWarsCount();
+				} else if (ret == APIRetType.Error && res.txt != string.Empty) {
+					Helpers.ShowMessage(res.txt, "error");
 				}
 				Helpers.InlineLoading(false);
 			});

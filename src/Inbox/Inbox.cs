@@ -344,6 +344,11 @@ namespace Inbox
 							HideDetails ();
 						}
 						Helpers.InlineLoading (false);
+					} else {
+						Helpers.InlineLoading (false);
+						if (res.txt != string.Empty) {
+							Helpers.ShowMessage (res.txt, "error");
+						}
 					}
 				}
 			);
@@ -365,6 +370,11 @@ namespace Inbox
 						// leaves the counters unchanged.
 						SetAsRead (id);
 						MessageDetailsDom ();
+					} else {
+						Helpers.InlineLoading (false);
+						if (res.txt != string.Empty) {
+							Helpers.ShowMessage (res.txt, "error");
+						}
 					}
 				}
 			);
@@ -499,6 +509,11 @@ namespace Inbox
 						Helpers.InlineLoading (false);
 						Helpers.ShowMessage (Helpers.Lang ("inbox", "msg_replied", false), "success");
 						HideDetails ();
+					} else {
+						Helpers.InlineLoading (false);
+						if (res.txt != string.Empty) {
+							Helpers.ShowMessage (res.txt, "error");
+						}
 					}
 				}
 			);
@@ -524,6 +539,11 @@ namespace Inbox
 						(res, ret) => {
 							if (ret == APIRetType.Success) {
 								LoadTab (-1, true);
+							} else {
+								Helpers.InlineLoading (false);
+								if (res.txt != string.Empty) {
+									Helpers.ShowMessage (res.txt, "error");
+								}
 							}
 						}
 					);

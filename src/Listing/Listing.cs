@@ -105,6 +105,11 @@ namespace Listing
 			if(data.curType == 3 && !data.provList.ContainsKey(data.curProvince))
 			{
 				Helpers.InlineLoading(true);
+				// The shown pagination pages the previous list; until the province arrives it has none.
+				if(dom.prevPag != null)
+				{
+					Destroy(dom.prevPag);
+				}
 
 				APIManager.CallAPI<ProvinceListing>("ap_get_users_lists_by_province", new Dictionary<string, object>()
 				{
@@ -117,6 +122,10 @@ namespace Listing
 						data.provList.Add(data.curProvince, ((ProvinceListing) res).result);
 						Paginate();
 						LoadList();
+					}
+					else if(ret == APIRetType.Error && res.txt != string.Empty)
+					{
+						Helpers.ShowMessage(res.txt, "error");
 					}
 					Helpers.InlineLoading(false);
 				});
@@ -303,9 +312,8 @@ namespace Listing
 				Destroy(dom.prevPag);
 			}
 			
-			// The page count always comes from data.list, even for type 3, where the rows shown
-			// come from provList.
-			int realLen = data.list[data.curType.ToString()].Length;
+			// The page count comes from the rows shown: data.list, or provList for type 3.
+			int realLen = ((data.curType != 3)?data.list[data.curType.ToString()]:data.provList[data.curProvince]).Length;
 			// Pagination is used only when there are more than perPage+1 rows. Exactly perPage+1
 			// rows fit on one page thanks to the extra row.
 			data.hasPag = realLen > (Data.perPage+1);

@@ -29,7 +29,8 @@ namespace Pagination
             dom.prev = transform.Find("Prev").GetComponent<Button>();
 
             CreatePages();
-            SetActive(dom.page);
+            // curPage may be preset before Start, to open on that page.
+            SetActive(dom.pages[curPage - 1]);
 
             StartCoroutine(SetNextPrev());
         }
@@ -68,6 +69,12 @@ namespace Pagination
                     Destroy(dom.pages[i]);
                 }
                 dom.pages.RemoveRange(eva, dom.pages.Count - eva);
+                // A current page past the kept buttons moves onto the last one.
+                if (curPage > eva)
+                {
+                    ShiftPages(curPage - eva);
+                    SetActive(dom.pages[eva - 1]);
+                }
 
                 dom.next.onClick.AddListener(() => { ArrowClick(1); });
                 dom.prev.onClick.AddListener(() => { ArrowClick(-1); });
@@ -85,7 +92,7 @@ namespace Pagination
             int nextIndex = newPage - data.shift - 1;
             // Past the last button, labels shift so the new page sits on it: with 5 buttons, page
             // 6 gives labels 2..6.
-            if (dir > 0 && newPage > count)
+            if (dir > 0 && nextIndex >= count)
             {
                 ShiftPages(newPage - count);
                 nextIndex = count - 1;
