@@ -153,7 +153,9 @@ namespace Tests
 		[InlineData ("ap_get_full_user", "call ToPage Settings")]
 		[InlineData ("ap_get_avatars", "call ToPage Settings|call PickAvatar")]
 		[InlineData ("ap_set_avatar", "call ToPage Settings|call PickAvatar|click Popup/content/content/content(Clone)/2")]
-		public void SettingsAndAvatarShowAFailedRequest (string api, string commands)
+		[InlineData ("ap_get_users_lists", "call ToPage Listing")]
+		[InlineData ("ap_get_user_inbox", "call ToPage Inbox")]
+		public void SettingsAvatarListingAndInboxShowAFailedRequest (string api, string commands)
 		{
 			string screen = Play.Screen (Play.Run (R (api, "{\"er\":1,\"txt\":\"خطا\"}"), commands.Split ('|')));
 			Assert.Contains (Line ("Popup/contentText", Fa ("خطا")), Top (screen));

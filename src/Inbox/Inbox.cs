@@ -49,6 +49,11 @@ namespace Inbox
 							if (ret == APIRetType.Success) {
 								data.main = res as InboxMain;
 								AfterData ();
+							} else {
+								Helpers.HideLoading ();
+								if (res.txt != string.Empty) {
+									Helpers.ShowMessage (res.txt, "error");
+								}
 							}
 						}
 					);

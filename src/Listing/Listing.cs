@@ -71,6 +71,11 @@ namespace Listing
 						data.list = ((ListingData) res).result;
 						AfterData();
 					}
+					else
+					{
+						Helpers.HideLoading();
+						if(res.txt != string.Empty) Helpers.ShowMessage(res.txt);
+					}
 				});
 				// The tab is read after the API call is issued, but AfterData only runs from the
 				// callback, so initialSection is already set when ChangeType uses it.
