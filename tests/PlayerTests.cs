@@ -155,7 +155,8 @@ namespace Tests
 		[InlineData ("ap_set_avatar", "call ToPage Settings|call PickAvatar|click Popup/content/content/content(Clone)/2")]
 		[InlineData ("ap_get_users_lists", "call ToPage Listing")]
 		[InlineData ("ap_get_user_inbox", "call ToPage Inbox")]
-		public void SettingsAvatarListingAndInboxShowAFailedRequest (string api, string commands)
+		[InlineData ("ap_search_clan", "call ToPage ClanList")]
+		public void SettingsAvatarListingInboxAndClanListShowAFailedRequest (string api, string commands)
 		{
 			string screen = Play.Screen (Play.Run (R (api, "{\"er\":1,\"txt\":\"خطا\"}"), commands.Split ('|')));
 			Assert.Contains (Line ("Popup/contentText", Fa ("خطا")), Top (screen));

@@ -193,6 +193,8 @@ namespace ClanList {
 				}
 				if (!init) {
 					Helpers.InlineLoading(false);
+				} else if (ret != APIRetType.Success) {
+					Helpers.HideLoading();
 				}
 			});
 		}
