@@ -186,6 +186,18 @@ namespace Tests
 		}
 
 		[Fact]
+		public void Categories_AFailedPickSaysWhyAndGivesTheChoiceBack ()
+		{
+			string output = Play.Run (new Dictionary<string, string> { { "ap_set_round_cat", "{\"er\":1,\"txt\":\"ناموجود\"}" } },
+				"call StartMultiplayerGame", "click Categories/panel/prfCatButton(Clone)[1]", "call Close", "click Categories/panel/prfCatButton(Clone)[2]");
+			Assert.Contains ("API ap_set_round_cat {api_key=a1b2c3d4e5f6, gid=13, round_id=31, cat=6, rand=0}", output);
+			string screen = Play.Screen (output);
+			Assert.Contains (Line ("Popup/contentText", Fa ("ناموجود")), screen);
+			Assert.Contains ("Categories/panel/prfCatButton(Clone)[1]  [button]", screen);
+			Assert.False (GameReplies.Find ("Loading").activeSelf);
+		}
+
+		[Fact]
 		public void Result_GameInProgress_MyTurnSurrenderAndPlay ()
 		{
 			string output = Play.Run (null, "call ToPage Games", "click Games/openGamesCont/prfOpenGamesRow(Clone)",
@@ -303,13 +315,28 @@ namespace Tests
 			Assert.Contains (Line ("Cards/content/Row/4/Lock/Text", "20"), output);
 			Assert.Contains (Fa ("بالاتر"), Play.Screen (output));
 
-			output = Play.Run (new Dictionary<string, string> { { "ap_get_init_data", Init (j => j["user"]["param"]["level"] = 25) } },
-				"call StartMultiplayerGame", "call ToCardsPage", "click Cards/content/Row/4", "click Cards/chosenCards[1]");
+			Dictionary<string, string> level = new Dictionary<string, string> { { "ap_get_init_data", Init (j => j["user"]["param"]["level"] = 25) } };
+			output = Play.Run (level, "call StartMultiplayerGame", "call ToCardsPage", "click Cards/content/Row/4", "click Cards/chosenCards[1]");
 			Assert.Contains (Line ("Cards/content/Row/4/Price/Text", "10"), output);
 			Assert.Contains ("API ap_set_user_cards {api_key=a1b2c3d4e5f6, cards=[1,4,3]}", output);
 			string screen = Play.Screen (output);
 			Assert.Contains (Line ("Cards/chosenCards[1]/Inner/Price/Text", "10"), screen);
 			Assert.Contains (Line ("Cards/content/content/content/Row/2/Price/Text", "4"), screen);
+
+			// While the swapped card moves away, a second slot tap swaps nothing and the card put back in the grid can be lifted.
+			Play.Run (level, "call StartMultiplayerGame", "call ToCardsPage", "click Cards/content/Row/4");
+			foreach (string path in new[] { "Cards/chosenCards[1]", "Cards/chosenCards[2]", "Cards/content/content/content/Row/2" })
+				GameReplies.Find (path).GetComponent<Button> ().onClick.Invoke ();
+			Engine.Run (1);
+			screen = Player.PlayerScreen.Print ();
+			Assert.Contains (Line ("Cards/chosenCards[1]/Inner/Price/Text", "10"), screen);
+			Assert.Contains (Line ("Cards/chosenCards[2]/Inner/Price/Text", "300"), screen);
+			Assert.Contains ("Cards/selected/2  [button]", screen);
+
+			// Refused cards: the reason shows and the loading goes.
+			screen = Play.Screen (Play.Run (new Dictionary<string, string> { { "ap_get_user_cards", "{\"er\":1,\"txt\":\"ناموجود\"}" } }, "call StartMultiplayerGame", "call ToCardsPage"));
+			Assert.Contains (Line ("Popup/contentText", Fa ("ناموجود")), screen);
+			Assert.DoesNotContain ("Loading/Text", screen);
 		}
 
 		[Fact]

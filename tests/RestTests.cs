@@ -231,6 +231,11 @@ namespace Tests
 			Assert.Contains (row + "/Child3  \"6\"", s[2]);
 			Assert.DoesNotContain (row + "/Child3  \"1\"", s[2]);
 			Assert.Contains ("Questions/Footer/pag/2  [button off]", s[2]);
+
+			// A refused list says why and takes the loading away.
+			s = Screens (Play.Run (R ("ap_get_user_questions", "{\"er\":1,\"txt\":\"ناموجود\"}"), "call ToPage Questions"));
+			Assert.True (Says (s[1], "ناموجود"));
+			Assert.DoesNotContain ("Loading/Text", s[1]);
 		}
 
 		// Tapped in the phone's tray: each opens its window, once per notification.

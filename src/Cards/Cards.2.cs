@@ -55,6 +55,9 @@ namespace Cards {
                         ChosenCards();
                         AllCards();
                         Helpers.HideLoading();
+                    } else {
+                        Helpers.HideLoading();
+                        if (result.txt != string.Empty) Helpers.ShowMessage(result.txt);
                     }
                 });
             }
@@ -266,24 +269,26 @@ namespace Cards {
         }
 
         /// <summary>
-        /// Eases the lifted clone between two positions. Any step above 1 ends by destroying the
-        /// clone and clearing selectedCard, which re-arms SwapCards.
+        /// Eases the lifted clone between two positions. Any step above 1 clears selectedCard at
+        /// once, so a slot tap while the clone moves away swaps nothing and a card can be lifted
+        /// again, and ends by destroying the clone.
         /// </summary>
         IEnumerator MoveCard (Vector2 from, Vector2 to, int step = 1) {
             float pos = 0;
+            RectTransform card = dom.selectedCard;
+            if (step > 1) dom.selectedCard = null;
             CanvasGroup selected = dom.selected.GetComponent<CanvasGroup>();
             while (pos <= 1) {
                 pos += Time.deltaTime / data.animDuration;
                 float final = Mathf.SmoothStep(0, 1, pos);
-                dom.selectedCard.anchoredPosition = Vector2.Lerp(from, to, final);
+                card.anchoredPosition = Vector2.Lerp(from, to, final);
                 if (step == 3) {
                     selected.alpha = 1 - final;
                 }
                 yield return new WaitForEndOfFrame();
             }
             if (step > 1) {
-                Destroy(dom.selectedCard.gameObject);
-                dom.selectedCard = null;
+                Destroy(card.gameObject);
                 selected.alpha = 1;
             }
         }

@@ -96,8 +96,9 @@ namespace Categories {
             dom.hint.text += Helpers.Lang("categories", "msg_wait");
             var btn = dom.cats[catId];
             mtrDisabled = new Material(dom.greyMaterial);
-            // Every button is disabled so a second choice cannot be sent. All except the chosen
-            // one share one material that GreyoutButtons animates.
+            // Every button, the random one too, is disabled so a second choice cannot be sent. All
+            // except the chosen one share one material that GreyoutButtons animates.
+            dom.random.transform.parent.GetComponent<Button>().interactable = false;
             foreach (Transform item in dom.panel) {
                 item.GetComponent<Button>().interactable = false;
                 if (item.gameObject == btn) continue;
@@ -123,11 +124,19 @@ namespace Categories {
                     {"cat", catId},
                     {"rand", rand? 1 : 0}
                 }, (result, retType) => {
-                    // On failure the screen stays greyed with no way to retry.
                     if (retType == APIRetType.Success) {
                         WindowManager.LoadWindow("Question", new Dictionary<string, object>(){
                             {"round_id", data.roundId}
                         });
+                    } else {
+                        // On failure the buttons are given back so the player can choose again.
+                        // A random pick keeps the random button greyed and off.
+                        Helpers.HideLoading();
+                        if (result.txt != string.Empty) Helpers.ShowMessage(result.txt);
+                        dom.hint.text = Helpers.Lang("categories", "msg_select");
+                        mtrDisabled.SetFloat("_EffectAmount", 0);
+                        foreach (Transform item in dom.panel) item.GetComponent<Button>().interactable = true;
+                        dom.random.transform.parent.GetComponent<Button>().interactable = !rand;
                     }
                 });
             });

@@ -28,6 +28,10 @@ namespace Questions {
 							data.api = res as UserQuestions;
 							this.AfterData();
 						}
+						else {
+							Helpers.HideLoading();
+							if (res.txt != string.Empty) Helpers.ShowMessage(res.txt);
+						}
 					});
 		}
 
@@ -121,8 +125,8 @@ namespace Questions {
 				noRes.GetComponentInChildren<Text>().text = Helpers.Lang("suggest", "msg_no_questions", true);
 			}
 
-			// The first table appears at once. Later tables fade in, and dom.curTable is only
-			// swapped when the fade ends.
+			// The first table appears at once. Later tables fade in, and dom.curTable is swapped
+			// when the fade starts, so a page clicked during a fade fades out the table coming in.
 			if (first) {
 				table.GetComponent<CanvasGroup>().alpha = 1f;
 				this.dom.curTable = table;
@@ -135,9 +139,11 @@ namespace Questions {
 		private System.Collections.IEnumerator FadeTables(Transform newTable) {
 			// Takes the old table out of layout so the new one occupies its slot while both
 			// overlap during the fade.
-			dom.curTable.GetComponent<LayoutElement>().ignoreLayout = true;
+			Transform oldTable = dom.curTable;
+			dom.curTable = newTable;
+			oldTable.GetComponent<LayoutElement>().ignoreLayout = true;
 			CanvasGroup newCnv = newTable.GetComponent<CanvasGroup>();
-			CanvasGroup oldCnv = dom.curTable.GetComponent<CanvasGroup>();
+			CanvasGroup oldCnv = oldTable.GetComponent<CanvasGroup>();
 
 			float stp = 0f;
 			while (stp <= 1f) {
@@ -149,8 +155,7 @@ namespace Questions {
 			}
 
 			newCnv.alpha = 1f;
-			Destroy(dom.curTable.gameObject);
-			dom.curTable = newTable;
+			Destroy(oldTable.gameObject);
 		}
 	}
 }
