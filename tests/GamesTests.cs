@@ -171,19 +171,6 @@ namespace Tests
 			Assert.Contains ("== Result", Play.Screen (output));
 		}
 
-		// A request that the server refuses hides the loading screen and says why.
-		[Theory]
-		[InlineData ("ap_set_multiplayer_join", "call StartMultiplayerGame")]
-		[InlineData ("ap_get_games_list", "call ToPage Games")]
-		[InlineData ("ap_get_game", "call ToPage Games", "click Games/openGamesCont/prfOpenGamesRow(Clone)")]
-		[InlineData ("ap_set_surrender", "call ToPage Games", "click Games/openGamesCont/prfOpenGamesRow(Clone)", "call Surrender", "call Confirm")]
-		public void Home_Games_Result_ARefusedRequestHidesTheLoading (string api, params string[] commands)
-		{
-			string screen = Play.Screen (Play.Run (new Dictionary<string, string> { { api, "{\"er\":1,\"txt\":\"خطا\"}" } }, commands));
-			Assert.DoesNotContain ("Loading/Text", screen);
-			Assert.Contains (Line ("Popup/contentText", Fa ("خطا")), screen);
-		}
-
 		[Theory]
 		[InlineData (false)]
 		[InlineData (true)]
@@ -354,11 +341,6 @@ namespace Tests
 			Assert.Contains (Line ("Cards/chosenCards[1]/Inner/Price/Text", "10"), screen);
 			Assert.Contains (Line ("Cards/chosenCards[2]/Inner/Price/Text", "300"), screen);
 			Assert.Contains ("Cards/selected/2  [button]", screen);
-
-			// Refused cards: the reason shows and the loading goes.
-			screen = Play.Screen (Play.Run (new Dictionary<string, string> { { "ap_get_user_cards", "{\"er\":1,\"txt\":\"ناموجود\"}" } }, "call StartMultiplayerGame", "call ToCardsPage"));
-			Assert.Contains (Line ("Popup/contentText", Fa ("ناموجود")), screen);
-			Assert.DoesNotContain ("Loading/Text", screen);
 		}
 
 		[Fact]

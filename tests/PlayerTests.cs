@@ -150,13 +150,20 @@ namespace Tests
 
 		// A failed request shows the server's error and leaves no loader up.
 		[Theory]
+		[InlineData ("ap_set_multiplayer_join", "call StartMultiplayerGame")]
+		[InlineData ("ap_get_games_list", "call ToPage Games")]
+		[InlineData ("ap_get_game", "call ToPage Games|click Games/openGamesCont/prfOpenGamesRow(Clone)")]
+		[InlineData ("ap_set_surrender", "call ToPage Games|click Games/openGamesCont/prfOpenGamesRow(Clone)|call Surrender|call Confirm")]
+		[InlineData ("ap_get_user_cards", "call StartMultiplayerGame|call ToCardsPage")]
+		[InlineData ("ap_get_user_questions", "call ToPage Questions")]
+		[InlineData ("ap_set_shop_buy", "call ToShop 1|click Popup/content/content/content/content/content/content(Clone)/1/rowPref(Clone)/121")]
 		[InlineData ("ap_get_full_user", "call ToPage Settings")]
 		[InlineData ("ap_get_avatars", "call ToPage Settings|call PickAvatar")]
 		[InlineData ("ap_set_avatar", "call ToPage Settings|call PickAvatar|click Popup/content/content/content(Clone)/2")]
 		[InlineData ("ap_get_users_lists", "call ToPage Listing")]
 		[InlineData ("ap_get_user_inbox", "call ToPage Inbox")]
 		[InlineData ("ap_search_clan", "call ToPage ClanList")]
-		public void SettingsAvatarListingInboxAndClanListShowAFailedRequest (string api, string commands)
+		public void AScreenShowsAFailedRequestAndFreesItself (string api, string commands)
 		{
 			string screen = Play.Screen (Play.Run (R (api, "{\"er\":1,\"txt\":\"خطا\"}"), commands.Split ('|')));
 			Assert.Contains (Line ("Popup/contentText", Fa ("خطا")), Top (screen));

@@ -131,14 +131,6 @@ namespace Tests
 			Assert.Equal (1, bought);
 		}
 
-		[Fact]
-		public void ShopMoneyPurchaseRefusedByTheServerIsShown ()
-		{
-			string screen = Play.Screen (Play.Run (R ("ap_set_shop_buy", "{\"er\":1,\"txt\":\"خطا\"}"), "call ToShop 1", "click " + Item + "1/rowPref(Clone)/121"));
-			Assert.Contains ("Popup/contentText  \"" + Helpers.Persian ("خطا") + "\"", screen);
-			Assert.False (PlayerScreen.FindPath ("Inline Loading").activeSelf);
-		}
-
 		[Theory]
 		[InlineData ("\"heart\":3", "\"heart\":0", "2/rowPref(Clone)[1]/vl", "msg_tapsell_no_more_lives", "3")]
 		[InlineData ("\"lives\":4", "\"lives\":5", "2/rowPref(Clone)[1]/vl", "msg_tapsell_max_life", "")]
@@ -239,11 +231,6 @@ namespace Tests
 			Assert.Contains (row + "/Child3  \"6\"", s[2]);
 			Assert.DoesNotContain (row + "/Child3  \"1\"", s[2]);
 			Assert.Contains ("Questions/Footer/pag/2  [button off]", s[2]);
-
-			// A refused list says why and takes the loading away.
-			s = Screens (Play.Run (R ("ap_get_user_questions", "{\"er\":1,\"txt\":\"ناموجود\"}"), "call ToPage Questions"));
-			Assert.True (Says (s[1], "ناموجود"));
-			Assert.DoesNotContain ("Loading/Text", s[1]);
 		}
 
 		// Tapped in the phone's tray: each opens its window, once per notification.
